@@ -272,7 +272,7 @@ namespace Duality
 
             ColourSelf = ColourType.Red;
 
-            c = false;
+            isGhost_ColourButton = false;
 
             toggleSlide = false;
             toggleDown = false;
@@ -360,9 +360,9 @@ namespace Duality
                 0.03f, false, 100, 100, 9, 2);
             animArray[(int)ColourType.Blue, (int)PlayerAction.Die, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
                 0.03f, false, 100, 100, 9, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.AfterDie, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.isRecover, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.AfterDie, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.isRecover, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 4);
 
             animArray[(int)ColourType.Blue, (int)PlayerAction.Attack, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackstring_empty"),
@@ -410,14 +410,14 @@ namespace Duality
             animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourReturn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 2);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourOut, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourRise, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourOut, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourRise, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourIn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapIn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourIn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapIn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
 
             animArray[(int)ColourType.Red, (int)PlayerAction.Idle, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
@@ -438,9 +438,9 @@ namespace Duality
                 0.03f, false, 100, 100, 9, 3);
             animArray[(int)ColourType.Red, (int)PlayerAction.Die, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
                 0.03f, false, 100, 100, 9, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.AfterDie, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.isRecover, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.AfterDie, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.isRecover, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 6);
 
             animArray[(int)ColourType.Red, (int)PlayerAction.Attack, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackstring_empty"),
@@ -488,14 +488,14 @@ namespace Duality
             animArray[(int)ColourType.Red, (int)PlayerAction.ArmourReturn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 3);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourOut, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourRise, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourOut, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourRise, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourIn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapIn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourIn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapIn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
 
             //Overlays
@@ -701,7 +701,7 @@ namespace Duality
 
         public override void Update(GameTime gameTime, ControlState controlstate)
         {
-            if (controlstate == ControlState.Null)
+            if (controlstate == ControlState.None)
             { return; }
 
             previousDirection = lastDirection;
@@ -935,9 +935,9 @@ namespace Duality
                 {
                     if (!isGhost)
                     {
-                        if (!c && !(swappause > 0) && isOnGround)
+                        if (!isGhost_ColourButton && !(swappause > 0) && isOnGround)
                         {
-                            if (level.GetCollision(GridPosX + 1, GridPosY - 1, 1, 1) == TileCollision.Null)
+                            if (level.GetCollision(GridPosX + 1, GridPosY - 1, 1, 1) == TileCollision.Passable)
                             {
                                 level.callPlayerAction(PlayerAction.ArmourSwapOut, position, GridPosX, GridPosY, lastDirection);
                             }
@@ -945,7 +945,7 @@ namespace Duality
                             {
                                 level.callPlayerAction(PlayerAction.ArmourSwapOut, position, GridPosX - 1, GridPosY, lastDirection);
                             }
-                            c = true;
+                            isGhost_ColourButton = true;
                             swappause = 250;
 
                             if (ColourSelf == ColourType.Red)
@@ -961,12 +961,12 @@ namespace Duality
                     }
                     else
                     {
-                        c = false;
+                        isGhost_ColourButton = false;
                     }
                 }
                 else
                 {
-                    c = false;
+                    isGhost_ColourButton = false;
                 }
 
                 if (gamePadState.IsButtonDown(AttackButton) ||
@@ -1047,7 +1047,7 @@ namespace Duality
 
                                 y = (int)(Math.Ceiling(((float)bounds.Bottom / ((float)(Tile.Height / 2))))) - 1;
 
-                                if (level.GetCollisionWithoutID(grabID, x, y) == TileCollision.Null)
+                                if (level.GetCollisionWithoutID(grabID, x, y) == TileCollision.Passable)
                                 {
                                     isGrab = 6;
                                     Point loc = level.GetBounds(x, y).Center;
@@ -1075,7 +1075,7 @@ namespace Duality
                                 x = x - 2;
                             }
 
-                            if (movement != 0 && level.GetCollisionWithoutID(grabID, x, y - 1) == TileCollision.Null)
+                            if (movement != 0 && level.GetCollisionWithoutID(grabID, x, y - 1) == TileCollision.Passable)
                             {
                                 if (lastDirection)
                                 {
@@ -1127,7 +1127,7 @@ namespace Duality
                             }
                             else
                             {
-                                if (level.GetCollisionWithoutID(grabID, x, y) == TileCollision.Null)
+                                if (level.GetCollisionWithoutID(grabID, x, y) == TileCollision.Passable)
                                 {
                                     isGrab = 6;
                                     isEmpty = _Empty;
@@ -1169,7 +1169,7 @@ namespace Duality
                                 x = x + 1;
                             }
 
-                            if (movement != 0 && level.GetCollisionWithoutID(grabID, x, y - 1) == TileCollision.Null)
+                            if (movement != 0 && level.GetCollisionWithoutID(grabID, x, y - 1) == TileCollision.Passable)
                             {
                                 if (lastDirection)
                                 {
@@ -1221,7 +1221,7 @@ namespace Duality
                             }
                             else
                             {
-                                if (level.GetCollisionWithoutID(grabID, x, y) == TileCollision.Null)
+                                if (level.GetCollisionWithoutID(grabID, x, y) == TileCollision.Passable)
                                 {
                                     isGrab = 6;
                                     grabTimer = 180;
@@ -1306,11 +1306,11 @@ namespace Duality
                 }
                 else
                 {
-                    if (level.GetCollisionWithoutID(grabID, GridPosX, GridPosY + 1) == TileCollision.Null
-                        || (level.GetCollisionWithoutID(grabID, GridPosX, GridPosY + 1) != TileCollision.Null && isOnGround))
+                    if (level.GetCollisionWithoutID(grabID, GridPosX, GridPosY + 1) == TileCollision.Passable
+                        || (level.GetCollisionWithoutID(grabID, GridPosX, GridPosY + 1) != TileCollision.Passable && isOnGround))
                     {
-                        if (level.GetCollisionWithoutID(grabID, GridPosX, GridPosY - 1) == TileCollision.Null
-                            && level.GetCollisionWithoutID(grabID, GridPosX, GridPosY) == TileCollision.Null)
+                        if (level.GetCollisionWithoutID(grabID, GridPosX, GridPosY - 1) == TileCollision.Passable
+                            && level.GetCollisionWithoutID(grabID, GridPosX, GridPosY) == TileCollision.Passable)
                         {
                             isGhost = false;
                             if (isHitTimer <= 0)
@@ -1600,7 +1600,7 @@ namespace Duality
 
             float elapsed = (float)(gameTime.ElapsedGameTime.TotalSeconds);
 
-            if (level.GetCollision((int)gridPos.X, (int)gridPos.Y + 1) != TileCollision.Null)
+            if (level.GetCollision((int)gridPos.X, (int)gridPos.Y + 1) != TileCollision.Passable)
             {
                 ColourGroundState = level.GetColourType((int)gridPos.X, (int)gridPos.Y + 1);
             }
@@ -1644,7 +1644,7 @@ namespace Duality
 
             if (isTouchWall)
             {
-                if (isOnWall == MaxWallJumpTime && b == SpriteEffects.FlipHorizontally)
+                if (isOnWall == MaxWallJumpTime && flip == SpriteEffects.FlipHorizontally)
                 {
                     if (level.GetColourType(GridPosX - 1, GridPosY) != ColourType.Null)
                     {
@@ -1703,7 +1703,7 @@ namespace Duality
                         }
                     }
                 }
-                else if (isOnWall == -MaxWallJumpTime && b == SpriteEffects.None)
+                else if (isOnWall == -MaxWallJumpTime && flip == SpriteEffects.None)
                 {
                     if (level.GetColourType(GridPosX + 1, GridPosY) != ColourType.Null)
                     {
@@ -2019,7 +2019,7 @@ namespace Duality
                     TileCollision collision = 
                         Level.GetCollisionColour(grabID, x, y, _ignoreColour);
 
-                    if (collision != TileCollision.Null)
+                    if (collision != TileCollision.Passable)
                     {
                         Rectangle tileBounds = Level.GetBounds(x, y);
                         Vector2 depth = bounds.GetIntersectionDepth(tileBounds);
@@ -2117,7 +2117,7 @@ namespace Duality
                         TileCollision collision =
                         Level.GetCollisionWithoutID(grabID, x, y);
 
-                        if (collision != TileCollision.Null)
+                        if (collision != TileCollision.Passable)
                         {
                             Rectangle tileBounds = Level.GetBounds(x, y);
                             Vector2 depth = bounds.GetIntersectionDepth(tileBounds);
@@ -2231,21 +2231,21 @@ namespace Duality
                 // Flip the sprite to face the way we are moving.
                 if (Velocity.X < 0)
                 {
-                    b = SpriteEffects.FlipHorizontally;
+                    flip = SpriteEffects.FlipHorizontally;
                 }
                 else if (Velocity.X > 0)
                 {
-                    b = SpriteEffects.None;
+                    flip = SpriteEffects.None;
                 }
 
                 // Draw that sprite.
                 if (isGhost)
                 {
-                    sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, b, 128);
+                    sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, flip, 128);
                 }
                 else
                 {
-                    sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, b);
+                    sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, flip);
                 }
             }
 
@@ -2350,14 +2350,14 @@ namespace Duality
             if (isGhost)
             {
                 overlayFront01.Draw(gameTime, spriteBatch, Position + level.drawTranslate,
-                        b);
+                        flip);
             }
             else if (currentAnimation == PlayerAction.AttackCharge)
             {
                 if (currentOverlay == PlayerOverlay.Charge1)
                 {
                     overlayFront01.Draw(gameTime, spriteBatch, Position + level.drawTranslate,
-                        b);
+                        flip);
                 }
                 if (currentOverlay == PlayerOverlay.Charge2)
                 {
@@ -2370,7 +2370,7 @@ namespace Duality
                         loc = new Vector2(20F, 8F);
                     }
                     overlayFront01.Draw(gameTime, spriteBatch, Position + loc + level.drawTranslate,
-                        b);
+                        flip);
                 }
             }
             else if (currentAnimation == PlayerAction.AttackChargeHit)
@@ -2384,7 +2384,7 @@ namespace Duality
                     loc = new Vector2(-180F, -10F);
                 }
                 overlayFront01.Draw(gameTime, spriteBatch, Position + loc + level.drawTranslate,
-                    b, 225);
+                    flip, 225);
             }
             else if (currentAnimation == PlayerAction.Attack)
             {
@@ -2397,7 +2397,7 @@ namespace Duality
                     loc = new Vector2(-150F, -10F);
                 }
                 overlayFront01.Draw(gameTime, spriteBatch, Position + loc + level.drawTranslate,
-                    b, 225);
+                    flip, 225);
             }
             loc = new Vector2(0, 100);
             if (!ChangeOrbOverlay.Draw(gameTime, spriteBatch, Position + loc + level.drawTranslate,

@@ -535,7 +535,7 @@ namespace Duality
             previousPosition = Position;
 
             // idle isn't movement. :p
-            if (direction == FaceDirection.Idle || myAIState == AIState.Stunned)
+            if (direction == FaceDirection.None || myAIState == AIState.Stunned)
             {
                 // An idle facing or a stun removes the horizontal drive for this frame.
                 speed = 0;

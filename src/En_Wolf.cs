@@ -125,7 +125,7 @@ namespace Duality
             }
 
             // Calculate tile position based on the side we are walking towards.
-            BoundingRectangle myBounds = BoundingRectangle;
+            Rectangle myBounds = BoundingRectangle;
             int tileX = (int)Math.Floor((float)(myBounds.Center.X - localBounds.Width / 1 * (int)direction) / Tile.Width);
 
             if (myAIState == AIState.Passive)
@@ -212,7 +212,7 @@ namespace Duality
 
             // Base velocity is a combination of horizontal movement control and
             // acceleration downward due to gravity.
-            if (direction == FaceDirection.Center || myAIState == AIState.Stunned)
+            if (direction == FaceDirection.None || myAIState == AIState.Stunned)
             {
                 velocity.X = 0f;
             }
@@ -348,7 +348,7 @@ namespace Duality
                 }
                 
 
-                SpriteEffects flip = (int)direction < (int)FaceDirection.Center ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
+                SpriteEffects flip = (int)direction < (int)FaceDirection.None ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
                 sprite.Draw(gameTime, spriteBatch, ZeroPos + Level.drawTranslate, flip);
             }
         }

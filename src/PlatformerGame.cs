@@ -154,7 +154,7 @@ namespace Duality
 
         protected override void LoadContent()
         {
-            graphics.GraphicsDevice.RenderState.ScissorTestEnable = true;
+            graphics.GraphicsDevice.RasterizerState = new RasterizerState { ScissorTestEnable = true };
             spriteBatch = new SpriteBatch(GraphicsDevice);
             hudFont = Content.Load<SpriteFont>("Fonts/Hud");
             winOverlay = Content.Load<Texture2D>("Overlays/msg_youwin");
@@ -2141,7 +2141,7 @@ namespace Duality
         public void Draw()
         {
             TimeSpan t = new TimeSpan(0);
-            GameTime dummy=new GameTime(t,t,t,t);
+            GameTime dummy=new GameTime(t,t);
             Draw(dummy);
         }
 
@@ -2413,7 +2413,7 @@ namespace Duality
                 center = new Vector2(titleSafeArea.X + titleSafeArea.Width / 2.0f,
                                      titleSafeArea.Y + titleSafeArea.Height / 2.0f);
                 spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, 0, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
                 Vector2 position = center - new Vector2(loadOverlay.Width / 20, loadOverlay.Height / 2);
                 var source = new Rectangle((loadOverlay.Width / 10) * loadstep, 0, loadOverlay.Width / 10, loadOverlay.Height);
                 spriteBatch.Draw(loadOverlay, position, source, Color.White);
@@ -2439,17 +2439,17 @@ namespace Duality
             {
                 //dummy render while we draw the menu
                 TimeSpan time = new TimeSpan(0);
-                GameTime dummyTime = new GameTime(time, time, time, time);
+                GameTime dummyTime = new GameTime(time, time);
                 level.Draw(dummyTime,spriteBatch);
             }else if (gameState == GameState.Config) {
                 //dummy render while we draw the menu
                 TimeSpan time = new TimeSpan(0);
-                GameTime dummyTime = new GameTime(time, time, time, time);
+                GameTime dummyTime = new GameTime(time, time);
                 fadeTimer -= (Int32)gameTime.ElapsedGameTime.TotalMilliseconds;
             }else if (gameState == GameState.Credits) {
                 //dummy render while we draw the menu
                 TimeSpan time = new TimeSpan(0);
-                GameTime dummyTime = new GameTime(time, time, time, time);
+                GameTime dummyTime = new GameTime(time, time);
                 fadeTimer -= (Int32)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (fadeTimer <= 0) {
                     fadeTimer = 5000;
@@ -2458,7 +2458,7 @@ namespace Duality
             }else if (gameState == GameState.Credits_2) {
                 //dummy render while we draw the menu
                 TimeSpan time = new TimeSpan(0);
-                GameTime dummyTime = new GameTime(time, time, time, time);
+                GameTime dummyTime = new GameTime(time, time);
                 fadeTimer -= (Int32)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (fadeTimer <= 0)
                 {
@@ -2468,7 +2468,7 @@ namespace Duality
             }else if (gameState == GameState.Credits_3) {
                 //dummy render while we draw the menu
                 TimeSpan time = new TimeSpan(0);
-                GameTime dummyTime = new GameTime(time, time, time, time);
+                GameTime dummyTime = new GameTime(time, time);
                 fadeTimer -= (Int32)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (fadeTimer <= 0)
                 {
@@ -2491,7 +2491,7 @@ namespace Duality
             Vector2 center = new Vector2(titleSafeArea.X + titleSafeArea.Width / 2.0f,
                                          titleSafeArea.Y + titleSafeArea.Height / 2.0f);
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, 0, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             Texture2D f = null;
 
             if (gameState==GameState.Play)

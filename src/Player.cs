@@ -861,7 +861,7 @@ namespace Duality
                 }
             }
 
-            if (controlstate == ControlState.Normal || controlstate == ControlState.Split_Player)
+            if (controlstate == ControlState.Solo || controlstate == ControlState.Split_Player)
             {
                 GetInput();
             }
@@ -1080,7 +1080,7 @@ namespace Duality
 
         private void GetInput()
         {
-            if ((level.controlState != ControlState.Normal && level.controlState != ControlState.Split_Player) || isHelplessTimer > 0)
+            if ((level.controlState != ControlState.Solo && level.controlState != ControlState.Split_Player) || isHelplessTimer > 0)
             {
                 return;
             }
@@ -1098,7 +1098,7 @@ namespace Duality
             }
 
             // Only if not changeorb animation to stop all interaction
-            if ((isChangeOrb == 0 && swappause == 0) || level.controlState == ControlState.Normal)
+            if ((isChangeOrb == 0 && swappause == 0) || level.controlState == ControlState.Solo)
             {
                 if (grabTimer <= 0)
                 {
@@ -2818,7 +2818,7 @@ namespace Duality
 
         public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            if ((((_1pLevel)level).controlState != ControlState.Normal) && (((_1pLevel)level).controlState != ControlState.Split_Player))
+            if ((((_1pLevel)level).controlState != ControlState.Solo) && (((_1pLevel)level).controlState != ControlState.Split_Player))
             {
                 return;
             }

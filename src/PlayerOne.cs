@@ -136,7 +136,7 @@ namespace Duality
 
         // GlowOverlay
         Animation glowOverlay;
-        PlayerOverlay currentOverlay = PlayerOverlay.Null;
+        PlayerOverlay currentOverlay = PlayerOverlay.None;
 
 
         // Overlay Animation

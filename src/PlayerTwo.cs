@@ -978,10 +978,10 @@ namespace Duality
 							{
 								isGrab = 6;
 								Rectangle tileBounds = level.GetBounds(rightTile, yTile);
-								Vector2 centerOfTilePosition = tileBounds.Center;
+								Point centerOfTilePosition = tileBounds.Center;
 								level._Gems[level.TargetGem].Position = new Vector2(centerOfTilePosition.X, centerOfTilePosition.Y);
 								level._Gems[level.TargetGem].gridPosX = rightTile;
-								level._Gems[level.TargetGem].gridPosX = yTile;
+								level._Gems[level.TargetGem].gridPosY = yTile;
 								level._Gems[level.TargetGem].isFixed = false;
 								grabID = -1;
 
@@ -996,10 +996,10 @@ namespace Duality
 							{
 								isGrab = 6;
 								Rectangle tileBounds = level.GetBounds(leftTile, yTile);
-								Vector2 centerOfTilePosition = tileBounds.Center;
+								Point centerOfTilePosition = tileBounds.Center;
 								level._Gems[level.TargetGem].Position = new Vector2(centerOfTilePosition.X, centerOfTilePosition.Y);
 								level._Gems[level.TargetGem].gridPosX = leftTile;
-								level._Gems[level.TargetGem].gridPosX = yTile;
+								level._Gems[level.TargetGem].gridPosY = yTile;
 								level._Gems[level.TargetGem].isFixed = false;
 								grabID = -1;
 							}

@@ -1488,7 +1488,7 @@ namespace Duality {
 
             Matrix translateMatrix = Matrix.CreateScale(0.75f, 0.75f, 0.75f);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend,SpriteSortMode.Immediate,SaveStateMode.None,translateMatrix);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, translateMatrix);
 
             Vector2 layerPos = new Vector2(layers[0].Width, layers[0].Height);
             if (mainref.gameplayerState != GamePlayerState._1p_tut) {
@@ -1529,7 +1529,7 @@ namespace Duality {
             }
 
             //Draw Level
-            if (isTextPause) gameTime = new GameTime(new TimeSpan(), new TimeSpan(), new TimeSpan(), new TimeSpan());
+            if (isTextPause) gameTime = new GameTime(new TimeSpan(), new TimeSpan());
             Entrance.Draw(gameTime, spriteBatch);
             Exit.Draw(gameTime, spriteBatch);
             DrawTiles(spriteBatch);
@@ -1560,7 +1560,7 @@ namespace Duality {
             }
             spriteBatch.End();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             DrawHP(spriteBatch);
 
             int signMode = 0;
@@ -1982,7 +1982,7 @@ namespace Duality {
             mmTranslate = new Vector2(mainref.GraphicsDevice.Viewport.Width - mainref.GraphicsDevice.Viewport.Width / 16 * 3 - 16, 16);
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(mainref.GraphicsDevice.Viewport.Width - mainref.GraphicsDevice.Viewport.Width / 16 * 3 - 16, 16, mainref.GraphicsDevice.Viewport.Width / 16 * 3, mainref.GraphicsDevice.Viewport.Height / 16 * 3);
             if (!isTextPause) {
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
                 DrawMinimap(spriteBatch);
                 spriteBatch.End();   
             }

@@ -2100,7 +2100,7 @@ namespace Duality
             drawTranslate = -drawTranslate;
 
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, 0, mainref.GraphicsDevice.Viewport.Width, mainref.GraphicsDevice.Viewport.Height / 2);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             Vector2 tileOffset = new Vector2((float)layers1[0].Width, (float)layers1[0].Height);
             for (int i = 0; (i * layers1[0].Width * 4) < (Tile.Width / 2) * tiles1.GetLength(0); i++)
             {
@@ -2162,7 +2162,7 @@ namespace Duality
             currPlayer = 2;
 
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, mainref.GraphicsDevice.Viewport.Height / 2, mainref.GraphicsDevice.Viewport.Width, mainref.GraphicsDevice.Viewport.Height / 2);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             screenHeight = mainref.GraphicsDevice.Viewport.Height / 2;
             screenWidth = mainref.GraphicsDevice.Viewport.Width;
             screenX = 0;
@@ -2318,7 +2318,7 @@ namespace Duality
                 mmBorderY = mainref.GraphicsDevice.Viewport.Height / 32 * 3;
                 mmTranslate = new Vector2(mainref.GraphicsDevice.Viewport.Width - mainref.GraphicsDevice.Viewport.Width / 16 * 3 - 16, 16);
                 spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(mainref.GraphicsDevice.Viewport.Width - mainref.GraphicsDevice.Viewport.Width / 16 * 3 - 16, 16, mainref.GraphicsDevice.Viewport.Width / 16 * 3, mainref.GraphicsDevice.Viewport.Height / 16 * 3);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
 
                 DrawMinimap(spriteBatch);
                 spriteBatch.End();
@@ -2328,7 +2328,7 @@ namespace Duality
                 mmBorderY = mainref.GraphicsDevice.Viewport.Height / 32 * 3;
                 mmTranslate = new Vector2(mainref.GraphicsDevice.Viewport.Width - mainref.GraphicsDevice.Viewport.Width / 16 * 3 - 16, mainref.GraphicsDevice.Viewport.Height / 2 + 16);
                 spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(mainref.GraphicsDevice.Viewport.Width - mainref.GraphicsDevice.Viewport.Width / 16 * 3 - 16, mainref.GraphicsDevice.Viewport.Height / 2 + 16, mainref.GraphicsDevice.Viewport.Width / 16 * 3, mainref.GraphicsDevice.Viewport.Height / 16 * 3);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
 
                 DrawMinimap(spriteBatch);
                 spriteBatch.End();
@@ -2338,7 +2338,7 @@ namespace Duality
             
             
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, 0, mainref.GraphicsDevice.Viewport.Width, mainref.GraphicsDevice.Viewport.Height);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             centerOfScreen = new Vector2(mainref.GraphicsDevice.Viewport.Width / 2, mainref.GraphicsDevice.Viewport.Height / 2 );
             // Display a row of blocks across the middle of the screen
             float rowY = mainref.GraphicsDevice.Viewport.Height / Tile.Size.Y / 2f;
