@@ -37,5 +37,42 @@ namespace Duality.Tests
                 Assert.Equal(initState.FailureKnown, SaveClass.saveState);
             }
         }
+
+        [Fact]
+        public void StoryNewWalksStageOneToItsExit()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.A);
+                Assert.Equal(GameState.Play_Before, game.gameState);
+                Assert.Equal(GamePlayerState._1p, game.gameplayerState);
+                Assert.Equal(0, game.levelIndex);
+                game.EnterStage();
+                Assert.False(game.Level().ReachedExit);
+                game.WalkToExit();
+                game.Press(Buttons.A);
+                Assert.Equal(1, game.levelIndex);
+                Assert.Equal(GameState.Play, game.gameState);
+            }
+        }
+
+        [Fact]
+        public void EveryLevelTheGameAsksForLoads()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                foreach (GamePlayerState mode in new[] { GamePlayerState._1p_tut, GamePlayerState._1p, GamePlayerState._2p_srv })
+                {
+                    game.gameplayerState = mode;
+                    for (int index = 0; index < (mode == GamePlayerState._1p_tut ? 6 : 30); index++)
+                    {
+                        game.levelIndex = index;
+                        game.Call(mode == GamePlayerState._2p_srv ? "LoadNext2pLevel" : "LoadNext1pLevel", false);
+                        Assert.Equal(index, game.levelIndex);
+                        Assert.NotNull(game.Level());
+                    }
+                }
+            }
+        }
     }
 }

@@ -21,6 +21,60 @@ namespace Duality.Tests
             return game;
         }
 
+        /// <summary>Connects player one and skips the splashes and credits to the title menu.</summary>
+        public static PlatformerGame StartAtTitle()
+        {
+            PlatformerGame game = Start();
+            for (int i = 0; i < 4; i++)
+                game.Press(Buttons.A);
+            return game;
+        }
+
+        /// <summary>Presses each button in turn, released in between.</summary>
+        public static void Select(this PlatformerGame game, params Buttons[] presses)
+        {
+            foreach (Buttons buttons in presses)
+                game.Press(buttons);
+        }
+
+        /// <summary>From a story stage's chapter screens (Play_Before) to play, its title card dismissed.</summary>
+        public static void EnterStage(this PlatformerGame game)
+        {
+            game.Press(Buttons.A);
+            game.WaitFor(() => game.fadeTimer == 0);
+            game.Press(Buttons.A);
+            game.WaitFor(() => game.gameState == GameState.Play);
+            game.Frames(1);
+            game.Press(Buttons.A);
+        }
+
+        /// <summary>Holds DPadRight until the player stands on the exit.</summary>
+        public static void WalkToExit(this PlatformerGame game)
+        {
+            GamePad.Held = Buttons.DPadRight;
+            game.WaitFor(() => game.Level().ReachedExit);
+            GamePad.Held = 0;
+            game.Frames(2);
+        }
+
+        public static void WaitFor(this PlatformerGame game, Func<bool> done, int maxFrames = 900)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+                game.RunOneFrame();
+            Xunit.Assert.True(done(), "still in " + game.gameState);
+        }
+
+        public static Level Level(this PlatformerGame game)
+        {
+            return game.Get<Level>("level");
+        }
+
+        public static void Call(this object owner, string method, params object[] arguments)
+        {
+            owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public,
+                null, Array.ConvertAll(arguments, a => a.GetType()), null).Invoke(owner, arguments);
+        }
+
         public static void Frames(this PlatformerGame game, int count)
         {
             for (int i = 0; i < count; i++)
