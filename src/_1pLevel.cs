@@ -321,7 +321,7 @@ namespace Duality {
                 layers[0] = Content.Load<Texture2D>("2p/Backgrounds/cave02_posteredge_3");
             } else if (mainref.levelIndex < 20) {
                 layers[0] = Content.Load<Texture2D>("2p/Backgrounds/cave02_posteredge_4");
-            } else if (mainref.levelIndex < 24) {
+            } else if (mainref.levelIndex < 25) {
                 layers[0] = Content.Load<Texture2D>("2p/Backgrounds/cave02_posteredge_5");
             } else {
                 layers[0] = Content.Load<Texture2D>("2p/Backgrounds/cave02_posteredge_6");

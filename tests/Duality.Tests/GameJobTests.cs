@@ -74,5 +74,38 @@ namespace Duality.Tests
                 }
             }
         }
+
+        [Fact]
+        public void StoryRunsThroughEveryChapterToTheCreditsAndOpensNewGamePlus()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.A);
+                for (int stage = 0; stage < 30; stage++)
+                {
+                    Assert.Equal(stage, game.levelIndex);
+                    if (stage % 5 == 0)
+                        game.EnterStage();
+                    else
+                        game.Select(Buttons.A);
+                    game.WalkToExit();
+                    game.Press(Buttons.A);
+                    if (stage % 5 == 4)
+                    {
+                        Assert.Equal(GameState.Play_After, game.gameState);
+                        game.Press(Buttons.A);
+                    }
+                }
+                Assert.Equal(GameState.Credits, game.gameState);
+                Assert.Equal(30, game.maxStage);
+                game.Select(Buttons.A, Buttons.A, Buttons.A);
+                Assert.Equal(GameState.StartMenu, game.gameState);
+
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Play_Before, game.gameState);
+                Assert.True(game.NGPlus);
+                Assert.Equal(0, game.levelIndex);
+            }
+        }
     }
 }
