@@ -489,7 +489,7 @@ namespace Duality
                         if (gameplayerState==GamePlayerState._1p_tut || gameplayerState == GamePlayerState._1p || gameplayerState == GamePlayerState._1p_sel)
                         {
                             LoadNext1pLevel(false);
-                        } else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_chv)
+                        } else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv || gameplayerState == GamePlayerState._2p_chv)
                         {
                             LoadNext2pLevel(false);
                         }
@@ -555,7 +555,7 @@ namespace Duality
                             menuItem = 1;
                             gameState = GameState.NextAgainMenu;
                         }
-                        else if (gameplayerState == GamePlayerState._2p_srv)
+                        else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv)
                         {
                             selStage = levelIndex;
                             menuItem = 1;
@@ -1541,7 +1541,7 @@ namespace Duality
                                         gameState = GameState.Play;
                                         menuItem = 0;
                                     }
-                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_chv)
+                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv || gameplayerState == GamePlayerState._2p_chv)
                                     {
                                         LoadNext2pLevel();
                                         gameState = GameState.Play;
@@ -1603,7 +1603,7 @@ namespace Duality
                                         gameState = GameState.Play;
                                         menuItem = 0;
                                     }
-                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_chv)
+                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv || gameplayerState == GamePlayerState._2p_chv)
                                     {
                                         LoadNext2pLevel(true);
                                         gameState = GameState.Play;
@@ -1618,7 +1618,7 @@ namespace Duality
                                         gameState = GameState.Play;
                                         menuItem = 0;
                                     }
-                                    else if (gameplayerState == GamePlayerState._2p_srv)
+                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv)
                                     {
                                         LoadNext2pLevel(false);
                                         gameState = GameState.Play;

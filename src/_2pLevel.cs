@@ -1329,7 +1329,7 @@ namespace Duality
                                 tiles2[x, y].timer -= gameTime.ElapsedGameTime.Milliseconds;
                                 if (tiles2[x, y].timer <= 0)
                                 {
-                                    UpdateExplode2(x, y, tiles1[x, y].BlockType);
+                                    UpdateExplode2(x, y, tiles2[x, y].BlockType);
                                     tiles2[x, y].timer = 1000;
                                     tiles2[x, y].toExplode = false;
                                 }

@@ -107,5 +107,189 @@ namespace Duality.Tests
                 Assert.Equal(0, game.levelIndex);
             }
         }
+
+        [Fact]
+        public void TutorialPlaysItsSixRoomsThenReturnsToTheOnePlayerMenu()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.A, Buttons.A);
+                Assert.Equal(GamePlayerState._1p_tut, game.gameplayerState);
+                for (int room = 0; room < 6; room++)
+                {
+                    Assert.Equal(room, game.levelIndex);
+                    Assert.Equal(GameState.Play, game.gameState);
+                    game.Select(Buttons.A);
+                    game.WalkToExit();
+                    game.Press(Buttons.A);
+                }
+                Assert.Equal(GameState.Menu1p, game.gameState);
+            }
+        }
+
+        [Fact]
+        public void StageSelectOffersNextReplayAndExitAtTheExit()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 3;
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Menu1pSelect, game.gameState);
+                game.Select(Buttons.DPadRight, Buttons.A);
+                Assert.Equal(GamePlayerState._1p_sel, game.gameplayerState);
+                Assert.Equal(1, game.levelIndex);
+
+                game.Select(Buttons.A);
+                game.WalkToExit();
+                game.Press(Buttons.A);
+                Assert.Equal(GameState.NextAgainMenu, game.gameState);
+                game.Select(Buttons.DPadUp, Buttons.A);
+                Assert.Equal(2, game.levelIndex);
+                Assert.Equal(GameState.Play, game.gameState);
+
+                game.Select(Buttons.A);
+                game.WalkToExit();
+                game.Select(Buttons.A, Buttons.A);
+                Assert.Equal(2, game.levelIndex);
+                Assert.False(game.Level().ReachedExit);
+
+                game.Select(Buttons.A);
+                game.WalkToExit();
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Menu1pSelect, game.gameState);
+                Assert.Equal(2, game.Get<int>("menuItem"));
+            }
+        }
+
+        [Fact]
+        public void PauseContinuesRestartsAndExitsAndBackOrDeathReloads()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.DPadDown, Buttons.A, Buttons.A, Buttons.A);
+                Level first = game.Level();
+                game.Select(Buttons.Start);
+                Assert.Equal(GameState.Menu, game.gameState);
+                game.Select(Buttons.A);
+                Assert.Equal(GameState.Play, game.gameState);
+                Assert.Same(first, game.Level());
+
+                game.Select(Buttons.Start, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Play, game.gameState);
+                Assert.NotSame(first, game.Level());
+
+                Level restarted = game.Level();
+                game.Select(Buttons.Back);
+                Assert.NotSame(restarted, game.Level());
+
+                Level beforeDeath = game.Level();
+                game.Select(Buttons.A);
+                beforeDeath.Player.OnKilled(null);
+                game.Select(Buttons.A);
+                Assert.NotSame(beforeDeath, game.Level());
+
+                game.Select(Buttons.Start, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.StartMenu, game.gameState);
+            }
+        }
+
+        [Fact]
+        public void OptionsSetHealthAndBindingsAndRefuseAnUnboundAction()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Config, game.gameState);
+                game.Select(Buttons.A);
+                Assert.Equal(3, game.newConfig.hp);
+                game.maxStage = 30;
+                game.Select(Buttons.A);
+                Assert.Equal(999, game.newConfig.hp);
+
+                for (int i = 0; i < 5; i++)
+                    game.Press(Buttons.DPadDown);
+                game.Select(Buttons.A, Buttons.X);
+                Assert.Equal(Buttons.X, game.newConfig.Btn_1pColour);
+                Assert.Equal(Buttons.Back, game.newConfig.Btn_1pAttack);
+                for (int i = 0; i < 5; i++)
+                    game.Press(Buttons.DPadDown);
+                game.Select(Buttons.A);
+                Assert.Equal(GameState.Config, game.gameState);
+
+                game.Select(Buttons.DPadDown, Buttons.A);
+                Assert.Equal(Buttons.LeftShoulder, game.newConfig.Btn_1pColour);
+                Assert.Equal(3, game.newConfig.hp);
+                game.Select(Buttons.A);
+                for (int i = 0; i < 10; i++)
+                    game.Press(Buttons.DPadDown);
+                game.Select(Buttons.A);
+                Assert.Equal(GameState.StartMenu, game.gameState);
+                Assert.Equal(999, game.maxLife);
+
+                game.Select(Buttons.DPadDown, Buttons.DPadDown, Buttons.A, Buttons.A);
+                Assert.Equal(3, game.newConfig.hp);
+                game.Select(Buttons.B);
+                Assert.Equal(GameState.StartMenu, game.gameState);
+                Assert.Equal(999, game.newConfig.hp);
+            }
+        }
+
+        [Fact]
+        public void CreditsRollFromTheTitleAndReturnToIt()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Credits, game.gameState);
+                game.WaitFor(() => game.gameState == GameState.StartMenu, 1200);
+            }
+        }
+
+        [Fact]
+        public void PurchaseInTheTrialAnswersWithThePurchaseErrorBox()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                System.IO.TextWriter output = System.Console.Out;
+                System.IO.StringWriter console = new System.IO.StringWriter();
+                System.Console.SetOut(console);
+                game.Select(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                System.Console.SetOut(output);
+                Assert.Contains("Purchase Error: Signed-in Live account required for purchase.", console.ToString());
+                Assert.True(Guide.IsTrialMode);
+                Assert.False(Guide.IsVisible);
+            }
+        }
+
+        [Fact]
+        public void BackOnTheTitleEndsTheGame()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                bool exiting = false;
+                game.Exiting += (sender, e) => exiting = true;
+                game.Press(Buttons.Back);
+                Assert.True(exiting);
+            }
+        }
+
+        [Fact]
+        public void GemBreakRoundEndsInTheNextAgainMenuAndReplayReloads()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 30;
+                game.StartVersus(2);
+                Assert.Equal(GamePlayerState._2p_cbv, game.gameplayerState);
+                Level round = game.Level();
+                game.WalkToExit();
+                game.Press(Buttons.A);
+                Assert.Equal(GameState.NextAgainMenu, game.gameState);
+                game.Press(Buttons.A);
+                Assert.Equal(GameState.Play, game.gameState);
+                Assert.NotSame(round, game.Level());
+                Assert.Equal(0, game.levelIndex);
+            }
+        }
     }
 }

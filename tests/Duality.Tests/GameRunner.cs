@@ -48,6 +48,21 @@ namespace Duality.Tests
             game.Press(Buttons.A);
         }
 
+        /// <summary>
+        /// From the title, 2 Player, player two sharing pad One (as Escape does), the versus mode
+        /// at <paramref name="mode"/> in the 2-player menu and its first stage.
+        /// </summary>
+        public static void StartVersus(this PlatformerGame game, int mode)
+        {
+            game.Select(Buttons.DPadDown, Buttons.A);
+            game.PlayerConnected = 2;
+            game.Player2Index = Microsoft.Xna.Framework.PlayerIndex.One;
+            for (int i = 0; i < mode; i++)
+                game.Press(Buttons.DPadDown);
+            game.Select(Buttons.A, Buttons.A);
+            game.WaitFor(() => game.gameState == GameState.Play);
+        }
+
         /// <summary>Holds DPadRight until the player stands on the exit.</summary>
         public static void WalkToExit(this PlatformerGame game)
         {
