@@ -278,7 +278,7 @@ namespace Duality
                         gameplayerState = GamePlayerState._0p;
                         gameState = GameState.Credits;
                         savefailcheck = false;
-                        SaveClass.saveState = initState.SuccessKnown;
+                        SaveClass.saveState = initState.Success;
                     }else if(SaveClass.saveState==initState.Failure || SaveClass.saveState == initState.FailureKnown)
                     {
                         SaveClass.GlobalSaveState = new SaveClass("");
@@ -2743,14 +2743,14 @@ namespace Duality
                         highScore_P = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + ":" + (time.Milliseconds / 10).ToString("00");
                         highScore_G = " ";
                     }
-                    if (SaveClass.tempHighScore[2] == 60000) {
+                    if (SaveClass.tempHighScore[1] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
                         highScore_P = highScore_P + "\n" + time2.Minutes.ToString("00") + ":" + time2.Seconds.ToString("00") + ":" + (time2.Milliseconds / 10).ToString("00");
                         highScore_G = highScore_G + "\n ";
                     }
-                    if (SaveClass.tempHighScore[3] == 60000) {
+                    if (SaveClass.tempHighScore[2] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
@@ -2774,14 +2774,14 @@ namespace Duality
                         highScore_P = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + ":" + (time.Milliseconds / 10).ToString("00");
                         highScore_G = " ";
                     }
-                    if (SaveClass.tempGemHighScore[2] == 60000) {
+                    if (SaveClass.tempGemHighScore[1] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
                         highScore_P = highScore_P + "\n" + time2.Minutes.ToString("00") + ":" + time2.Seconds.ToString("00") + ":" + (time2.Milliseconds / 10).ToString("00");
                         highScore_G = highScore_G + "\n ";
                     }
-                    if (SaveClass.tempGemHighScore[3] == 60000) {
+                    if (SaveClass.tempGemHighScore[2] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
@@ -2895,14 +2895,14 @@ namespace Duality
                         highScore_P = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + ":" + (time.Milliseconds / 10).ToString("00");
                         highScore_G = " ";
                     }
-                    if (SaveClass.tempHighScore[2] == 60000) {
+                    if (SaveClass.tempHighScore[1] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
                         highScore_P = highScore_P + "\n" + time2.Minutes.ToString("00") + ":" + time2.Seconds.ToString("00") + ":" + (time2.Milliseconds / 10).ToString("00");
                         highScore_G = highScore_G + "\n ";
                     }
-                    if (SaveClass.tempHighScore[3] == 60000) {
+                    if (SaveClass.tempHighScore[2] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
@@ -2926,14 +2926,14 @@ namespace Duality
                         highScore_P = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + ":" + (time.Milliseconds / 10).ToString("00");
                         highScore_G = " ";
                     }
-                    if (SaveClass.tempGemHighScore[2] == 60000) {
+                    if (SaveClass.tempGemHighScore[1] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
                         highScore_P = highScore_P + "\n" + time2.Minutes.ToString("00") + ":" + time2.Seconds.ToString("00") + ":" + (time2.Milliseconds / 10).ToString("00");
                         highScore_G = highScore_G + "\n ";
                     }
-                    if (SaveClass.tempGemHighScore[3] == 60000) {
+                    if (SaveClass.tempGemHighScore[2] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
@@ -3011,14 +3011,14 @@ namespace Duality
                         highScore_P = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + ":" + (time.Milliseconds / 10).ToString("00");
                         highScore_G = " ";
                     }
-                    if (SaveClass.tempHighScore[2] == 60000) {
+                    if (SaveClass.tempHighScore[1] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
                         highScore_P = highScore_P + "\n" + time2.Minutes.ToString("00") + ":" + time2.Seconds.ToString("00") + ":" + (time2.Milliseconds / 10).ToString("00");
                         highScore_G = highScore_G + "\n ";
                     }
-                    if (SaveClass.tempHighScore[3] == 60000) {
+                    if (SaveClass.tempHighScore[2] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
@@ -3042,14 +3042,14 @@ namespace Duality
                         highScore_P = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + ":" + (time.Milliseconds / 10).ToString("00");
                         highScore_G = " ";
                     }
-                    if (SaveClass.tempGemHighScore[2] == 60000) {
+                    if (SaveClass.tempGemHighScore[1] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {
                         highScore_P = highScore_P + "\n" + time2.Minutes.ToString("00") + ":" + time2.Seconds.ToString("00") + ":" + (time2.Milliseconds / 10).ToString("00");
                         highScore_G = highScore_G + "\n ";
                     }
-                    if (SaveClass.tempGemHighScore[3] == 60000) {
+                    if (SaveClass.tempGemHighScore[2] == 60000) {
                         highScore_P = highScore_P + "\n ";
                         highScore_G = highScore_G + "\n00:00:00";
                     } else {

@@ -625,13 +625,12 @@ namespace Duality
         /// </summary>
         public void StorageCompletedCallbackSave1p(IAsyncResult result)
         {
-            // The async state must be a SaveClass, or the cast throws. The device goes onto that
-            // object, while the checks below read GlobalSaveState, so the selector must be started
-            // with GlobalSaveState as its state for the save to see the device.
+            // The async state must be a SaveClass, or the cast throws. The device goes onto
+            // GlobalSaveState, which the checks and the save below read.
             SaveClass tempObject = (SaveClass)result.AsyncState;
             // The End call runs before the Failure check so the async operation is always
             // completed, even when its result is then ignored.
-            tempObject.Device = Guide.EndShowStorageDeviceSelector(result);
+            GlobalSaveState.Device = Guide.EndShowStorageDeviceSelector(result);
             if(saveState == initState.Failure)
                 return;
 
@@ -673,7 +672,7 @@ namespace Duality
                 return;
             }
 
-            if (GlobalSaveState.LoadCompletionScore())
+            if (!GlobalSaveState.LoadCompletionScore())
             {
                 saveState = initState.Failure;
             }

@@ -1389,7 +1389,7 @@ namespace Duality {
                 if (player.currentHP >= maxHP || gemCounter2 == 5) {
                     if (SaveClass.saveState == initState.Success) {
                         if (!SaveClass.GlobalSaveState.SaveCompletionScore()) {
-                            Guide.BeginShowStorageDeviceSelector(SaveClass.GlobalSaveState.StorageCompletedCallbackLoadCompletition, SaveClass.GlobalSaveState);
+                            Guide.BeginShowStorageDeviceSelector(SaveClass.GlobalSaveState.StorageCompletedCallbackSaveCompletition, SaveClass.GlobalSaveState);
                         }
                     }
                     mainref.completion = SaveClass.GetCompletionPercentage();
@@ -2009,7 +2009,7 @@ namespace Duality {
                         if (tiles[x, y].BlockType == ColourType.Red) {
                             spriteBatch.Draw(texture, position, new Rectangle(0, 64, 64, 64), Color.White, 0, new Vector2(0, 0), 2, SpriteEffects.None, 0);
                         }
-                        if (tiles[x, y].BlockType == ColourType.Null) {
+                        if (tiles[x, y].BlockType == ColourType.Neutral) {
                             spriteBatch.Draw(texture, position, new Rectangle(64, 64, 64, 64), Color.White, 0, new Vector2(0, 0), 2, SpriteEffects.None, 0);
                         }
                     }
@@ -2047,9 +2047,9 @@ namespace Duality {
                             spriteBatch.Draw(minimapBits[mmRed_], pos, color);
                         } else if (tiles[x, y].BlockType == ColourType.Blue && tiles[x, y].Collision == TileCollision.Object) {
                             spriteBatch.Draw(minimapBits[mmBlue_], pos, color);
-                        } else if (tiles[x, y].BlockType == ColourType.Null && tiles[x, y].Collision == TileCollision.DeathSpike) {
+                        } else if (tiles[x, y].BlockType == ColourType.Neutral && tiles[x, y].Collision == TileCollision.DeathSpike) {
                             spriteBatch.Draw(minimapBits[mmBlacker], pos, color);
-                        } else if (tiles[x, y].BlockType == ColourType.Null) {
+                        } else if (tiles[x, y].BlockType == ColourType.Neutral) {
                             spriteBatch.Draw(minimapBits[mmBlack], pos, color);
                         }
                     }

@@ -15,7 +15,8 @@ namespace Microsoft.Xna.Framework.Storage
         public StorageContainer OpenContainer(string titleName)
         {
             string path = System.IO.Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Duality", titleName);
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
+                "Duality", titleName);
             Directory.CreateDirectory(path);
             return new StorageContainer(path);
         }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace Duality.Tests
@@ -11,10 +13,21 @@ namespace Duality.Tests
     /// </summary>
     static class GameRunner
     {
-        public static PlatformerGame Start()
+        /// <summary>A new folder for the saves (XDG_DATA_HOME).</summary>
+        public static string NewDataHome()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME",
-                Path.Combine(Path.GetTempPath(), "duality-tests-" + Guid.NewGuid().ToString("N")));
+            return Path.Combine(Path.GetTempPath(), "duality-tests-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>The folder of the game's save container under a data home.</summary>
+        public static string SaveFolder(string dataHome)
+        {
+            return Path.Combine(dataHome, "Duality", "CrimsonBlues");
+        }
+
+        public static PlatformerGame Start(string dataHome = null)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome ?? NewDataHome());
             GamePad.Held = 0;
             PlatformerGame game = new PlatformerGame();
             game.RunOneFrame();
@@ -22,9 +35,9 @@ namespace Duality.Tests
         }
 
         /// <summary>Connects player one and skips the splashes and credits to the title menu.</summary>
-        public static PlatformerGame StartAtTitle()
+        public static PlatformerGame StartAtTitle(string dataHome = null)
         {
-            PlatformerGame game = Start();
+            PlatformerGame game = Start(dataHome);
             for (int i = 0; i < 4; i++)
                 game.Press(Buttons.A);
             return game;
@@ -79,6 +92,21 @@ namespace Duality.Tests
             Xunit.Assert.True(done(), "still in " + game.gameState);
         }
 
+        /// <summary>Draws one frame of the game into a picture and returns its pixels.</summary>
+        public static Color[] Picture(this PlatformerGame game)
+        {
+            GraphicsDevice device = game.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight))
+            {
+                device.SetRenderTarget(target);
+                game.Draw();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[target.Width * target.Height];
+                target.GetData(pixels);
+                return pixels;
+            }
+        }
+
         public static Level Level(this PlatformerGame game)
         {
             return game.Get<Level>("level");
@@ -104,9 +132,30 @@ namespace Duality.Tests
             game.Frames(2);
         }
 
+        public static void Set(this object owner, string field, object value)
+        {
+            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+        }
+
         public static T Get<T>(this object owner, string field)
         {
             return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+    }
+
+    /// <summary>The paid game: flips the trial flag of the guide stand-in while it lives.</summary>
+    sealed class PaidGame : IDisposable
+    {
+        static readonly FieldInfo trial = typeof(Guide).GetField("isTrialMode", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public PaidGame()
+        {
+            trial.SetValue(null, false);
+        }
+
+        public void Dispose()
+        {
+            trial.SetValue(null, true);
         }
     }
 }
