@@ -1,0 +1,72 @@
+using System;
+using Xunit;
+
+namespace Duality.Tests
+{
+    public class EnemyRulesTests
+    {
+        [Fact]
+        public void PatrolTurnsAtTheWallAndAtTheLedge()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                _1pLevel level = LevelText.Play(game,
+                    "##############",
+                    "#I.........X.#",
+                    "####.......###",
+                    "#............#",
+                    "#.....A......#",
+                    "#########....#",
+                    "##############");
+                Enemy enemy = level._enemies[0];
+                float y = enemy.Position.Y, left = float.MaxValue, right = float.MinValue;
+                int turns = 0;
+                FaceDirection facing = enemy.direction;
+                for (int frame = 0; frame < 400 && turns < 2; frame++)
+                {
+                    game.RunOneFrame();
+                    left = Math.Min(left, enemy.BoundingRectangle.Left);
+                    right = Math.Max(right, enemy.BoundingRectangle.Right);
+                    if (enemy.direction != facing)
+                        turns++;
+                    facing = enemy.direction;
+                }
+                Assert.Equal(2, turns);
+                Assert.True(left >= 128 && left < 256);
+                Assert.True(right <= 1152 && right > 1024);
+                Assert.InRange(enemy.Position.Y, y - 1, y + 1);
+            }
+        }
+
+        [Fact]
+        public void HitsStunByColourRepaintAndKill()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                _1pLevel level = LevelText.Play(game,
+                    "##############",
+                    "#I.........X.#",
+                    "####.......###",
+                    "#............#",
+                    "#.....A...C..#",
+                    "##############");
+                En_PatrollSmall red = (En_PatrollSmall)level._enemies[0];
+                En_PatrollSmall blue = (En_PatrollSmall)level._enemies[1];
+
+                Assert.False(red.onHit(1, ColourType.Red, 0));
+                Assert.Equal(AIState.Dizzy, red.myAIState);
+                Assert.Equal(1000, red.Get<int>("stunduration"));
+                game.WaitFor(() => red.myAIState == AIState.Passive, 120);
+
+                game.Frames(1);
+                Assert.False(red.onHit(3, ColourType.Blue, 0));
+                Assert.Equal(ColourType.Blue, red.colour);
+                Assert.Equal(AIState.Dizzy, red.myAIState);
+
+                Assert.True(blue.onHit(4, ColourType.Red, 0));
+                Assert.Equal(AIState.Stunned, blue.myAIState);
+                Assert.Equal(ColourType.Red, blue.colour);
+            }
+        }
+    }
+}

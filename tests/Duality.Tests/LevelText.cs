@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+
+namespace Duality.Tests
+{
+    /// <summary>Builds levels from level text through the game's own loading code.</summary>
+    static class LevelText
+    {
+        static string Write(string[] lines)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "duality-level-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(path, string.Join("\n", lines));
+            return path;
+        }
+
+        public static _1pLevel Load1p(PlatformerGame game, params string[] lines)
+        {
+            return new _1pLevel(game, game.Services, Write(lines), "");
+        }
+
+        public static _2pLevel Load2p(PlatformerGame game, params string[] lines)
+        {
+            return new _2pLevel(game, game.Services, Write(lines));
+        }
+
+        /// <summary>Makes the level the one the game plays, in stage select, its title card dismissed.</summary>
+        public static _1pLevel Play(PlatformerGame game, params string[] lines)
+        {
+            game.gameplayerState = GamePlayerState._1p_sel;
+            _1pLevel level = Load1p(game, lines);
+            game.Set("level", level);
+            game.gameState = GameState.Play;
+            game.ResetElapsedTime();
+            game.Frames(1);
+            game.Press(Microsoft.Xna.Framework.Input.Buttons.A);
+            return level;
+        }
+    }
+}
