@@ -5,19 +5,19 @@ namespace Duality.Tests
 {
     public class EnemyRulesTests
     {
+        /// <summary>A room with the player on a ledge above and the enemies' row over the given floor.</summary>
+        static _1pLevel Room(PlatformerGame game, string enemies, string floor)
+        {
+            return LevelText.Play(game, "##############", "#I.........X.#", "####.......###", "#............#",
+                enemies, floor, "##############");
+        }
+
         [Fact]
         public void PatrolTurnsAtTheWallAndAtTheLedge()
         {
             using (PlatformerGame game = GameRunner.StartAtTitle())
             {
-                _1pLevel level = LevelText.Play(game,
-                    "##############",
-                    "#I.........X.#",
-                    "####.......###",
-                    "#............#",
-                    "#.....A......#",
-                    "#########....#",
-                    "##############");
+                _1pLevel level = Room(game, "#.....A......#", "#########....#");
                 Enemy enemy = level._enemies[0];
                 float y = enemy.Position.Y, left = float.MaxValue, right = float.MinValue;
                 int turns = 0;
@@ -43,13 +43,7 @@ namespace Duality.Tests
         {
             using (PlatformerGame game = GameRunner.StartAtTitle())
             {
-                _1pLevel level = LevelText.Play(game,
-                    "##############",
-                    "#I.........X.#",
-                    "####.......###",
-                    "#............#",
-                    "#.....A...C..#",
-                    "##############");
+                _1pLevel level = Room(game, "#.....A...C..#", "##############");
                 En_PatrollSmall red = (En_PatrollSmall)level._enemies[0];
                 En_PatrollSmall blue = (En_PatrollSmall)level._enemies[1];
 
