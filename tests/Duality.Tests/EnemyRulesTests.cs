@@ -22,9 +22,9 @@ namespace Duality.Tests
                 float y = enemy.Position.Y, left = float.MaxValue, right = float.MinValue;
                 int turns = 0;
                 FaceDirection facing = enemy.direction;
-                for (int frame = 0; frame < 400 && turns < 2; frame++)
+                for (int update = 0; update < 3000 && turns < 2; update++)
                 {
-                    game.RunOneFrame();
+                    level.Step(0, 1);
                     left = Math.Min(left, enemy.BoundingRectangle.Left);
                     right = Math.Max(right, enemy.BoundingRectangle.Right);
                     if (enemy.direction != facing)
@@ -50,9 +50,9 @@ namespace Duality.Tests
                 Assert.False(red.onHit(1, ColourType.Red, 0));
                 Assert.Equal(AIState.Dizzy, red.myAIState);
                 Assert.Equal(1000, red.Get<int>("stunduration"));
-                game.WaitFor(() => red.myAIState == AIState.Passive, 120);
+                Assert.True(level.StepUntil(0, () => red.myAIState == AIState.Passive, 120));
 
-                game.Frames(1);
+                level.Step(0, 1);
                 Assert.False(red.onHit(3, ColourType.Blue, 0));
                 Assert.Equal(ColourType.Blue, red.colour);
                 Assert.Equal(AIState.Dizzy, red.myAIState);

@@ -35,5 +35,21 @@ namespace Duality.Tests
             game.Press(Microsoft.Xna.Framework.Input.Buttons.A);
             return level;
         }
+
+        /// <summary>Runs the level's own updates of one 60th of a second each, pad One holding the buttons.</summary>
+        public static void Step(this Level level, Microsoft.Xna.Framework.Input.Buttons buttons, int updates)
+        {
+            level.StepUntil(buttons, () => false, updates);
+        }
+
+        /// <summary>Steps the level until the condition holds, at most the given number of updates.</summary>
+        public static bool StepUntil(this Level level, Microsoft.Xna.Framework.Input.Buttons buttons, Func<bool> done, int updates)
+        {
+            GamePad.Held = buttons;
+            for (int i = 0; i < updates && !done(); i++)
+                level.Update(new Microsoft.Xna.Framework.GameTime(TimeSpan.Zero, TimeSpan.FromTicks(166666)), true);
+            GamePad.Held = 0;
+            return done();
+        }
     }
 }

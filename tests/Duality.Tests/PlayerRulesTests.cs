@@ -6,13 +6,6 @@ namespace Duality.Tests
 {
     public class PlayerRulesTests
     {
-        static void Hold(PlatformerGame game, Buttons buttons, int frames)
-        {
-            GamePad.Held = buttons;
-            game.Frames(frames);
-            GamePad.Held = 0;
-        }
-
         [Fact]
         public void PlayerLandsJumpsAndDiesFallingOutOfTheLevel()
         {
@@ -29,14 +22,13 @@ namespace Duality.Tests
                 Assert.True(player.IsOnGround);
                 Assert.True(ground > level.Get<Vector2>("start").Y);
 
-                Hold(game, Buttons.A, 1);
+                level.Step(Buttons.A, 1);
                 Assert.True(player.Position.Y < ground);
                 Assert.False(player.IsOnGround);
-                game.WaitFor(() => player.IsOnGround, 60);
+                Assert.True(level.StepUntil(0, () => player.IsOnGround, 120));
                 Assert.Equal(ground, player.Position.Y);
 
-                Hold(game, Buttons.DPadRight, 30);
-                Assert.False(player.IsAlive);
+                Assert.True(level.StepUntil(Buttons.DPadRight, () => !player.IsAlive, 300));
                 Assert.True(player.BoundingRectangle.Top >= level.Height * Tile.Height);
                 Assert.False(level.ReachedExit);
             }
@@ -55,13 +47,11 @@ namespace Duality.Tests
                 Player player = level.Player;
                 Assert.Equal(5, level.maxHP);
                 Assert.Equal(5, player.currentHP);
-                GamePad.Held = Buttons.DPadRight;
-                game.WaitFor(() => player.currentHP == 4);
-                game.Frames(5);
+                Assert.True(level.StepUntil(Buttons.DPadRight, () => player.currentHP == 4, 300));
+                level.Step(Buttons.DPadRight, 60);
                 Assert.Equal(4, player.currentHP);
                 Assert.True(player.IsAlive);
-                game.WaitFor(() => !player.IsAlive);
-                GamePad.Held = 0;
+                Assert.True(level.StepUntil(Buttons.DPadRight, () => !player.IsAlive, 3000));
                 Assert.Equal(0, player.currentHP);
             }
         }
@@ -74,23 +64,48 @@ namespace Duality.Tests
             {
                 _1pLevel level = LevelText.Play(game, text);
                 Player player = level.Player;
-                Hold(game, Buttons.LeftShoulder, 3);
+                level.Step(Buttons.LeftShoulder, 3);
                 Assert.Equal(ColourType.Red, player.ColourSelf);
-                Hold(game, Buttons.DPadRight | Buttons.RightShoulder, 20);
+                level.Step(Buttons.DPadRight | Buttons.RightShoulder, 180);
                 Assert.True(player.BoundingRectangle.Right <= 512);
 
                 game.maxStage = 29;
                 level = LevelText.Play(game, text);
                 player = level.Player;
-                Hold(game, Buttons.DPadRight, 20);
+                level.Step(Buttons.DPadRight, 180);
                 Assert.True(player.BoundingRectangle.Right <= 512);
-                Hold(game, Buttons.DPadRight | Buttons.RightShoulder, 20);
+                level.Step(Buttons.DPadRight | Buttons.RightShoulder, 180);
                 Assert.True(player.BoundingRectangle.Left > 576);
                 Assert.True(player.BoundingRectangle.Right <= 1024);
-                Hold(game, Buttons.LeftShoulder, 3);
+                level.Step(0, 10);
+                level.Step(Buttons.LeftShoulder, 3);
                 Assert.Equal(ColourType.Blue, player.ColourSelf);
-                Hold(game, Buttons.DPadRight | Buttons.RightShoulder, 20);
-                Assert.True(level.ReachedExit);
+                Assert.True(level.StepUntil(Buttons.DPadRight | Buttons.RightShoulder, () => level.ReachedExit, 300));
+            }
+        }
+
+        [Fact]
+        public void WallJumpKicksOffOnlyAWallOfTheOtherColour()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 29;
+                foreach (char wall in "BR")
+                {
+                    string column = "#......" + wall + ".#";
+                    _1pLevel level = LevelText.Play(game, "##########", column, column, column, "#I....." + wall + "X#", "##########");
+                    Player player = level.Player;
+                    level.Step(Buttons.DPadRight, 120);
+                    float against = player.Position.X;
+                    Assert.True(level.StepUntil(Buttons.DPadRight | Buttons.A, () => !player.IsOnGround, 10));
+                    level.Step(Buttons.DPadRight, 2);
+                    Assert.False(player.IsOnGround);
+                    Assert.NotEqual(0, player.Get<int>("isOnWall"));
+                    level.Step(Buttons.DPadRight | Buttons.A, 1);
+                    Assert.Equal(wall == 'B', player.Get<bool>("isWallJump"));
+                    level.Step(Buttons.DPadRight | Buttons.A, 3);
+                    Assert.Equal(wall == 'B', player.Position.X < against);
+                }
             }
         }
 
@@ -104,16 +119,16 @@ namespace Duality.Tests
                     "#..I.r......X#",
                     "##############");
                 Player player = level.Player;
-                Hold(game, Buttons.DPadRight, 10);
+                level.Step(Buttons.DPadRight, 120);
                 Assert.True(player.BoundingRectangle.Right <= 640);
                 Assert.False(level._gems[0].isFixed);
 
-                Hold(game, Buttons.X, 10);
+                level.Step(Buttons.X, 60);
                 Assert.True(level._gems[0].isFixed);
                 Assert.True(level._gems[0].Position.Y < 256);
-                game.Frames(3);
-                Hold(game, Buttons.X | Buttons.DPadRight, 5);
-                game.Frames(10);
+                level.Step(0, 10);
+                level.Step(Buttons.X | Buttons.DPadRight, 20);
+                level.Step(0, 60);
                 Assert.False(level._gems[0].isFixed);
                 Assert.Equal(11, level._gems[0].gridPosX);
                 Assert.Equal(256, level._gems[0].Position.Y);
