@@ -18,11 +18,6 @@ namespace Duality.Tests
             return new _1pLevel(game, game.Services, Write(lines), "");
         }
 
-        public static _2pLevel Load2p(PlatformerGame game, params string[] lines)
-        {
-            return new _2pLevel(game, game.Services, Write(lines));
-        }
-
         /// <summary>Makes the level the one the game plays, in stage select, its title card dismissed.</summary>
         public static _1pLevel Play(PlatformerGame game, params string[] lines)
         {
@@ -30,7 +25,6 @@ namespace Duality.Tests
             _1pLevel level = Load1p(game, lines);
             game.Set("level", level);
             game.gameState = GameState.Play;
-            game.ResetElapsedTime();
             game.Frames(1);
             game.Press(Microsoft.Xna.Framework.Input.Buttons.A);
             return level;
