@@ -109,6 +109,43 @@ namespace Duality.Tests
         }
 
         [Fact]
+        public void StoryContinuesAtItsContinuePointAndStartsAtAChosenStage()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.A);
+                game.EnterStage();
+                game.WalkToExit();
+                game.Select(Buttons.A, Buttons.A, Buttons.Start, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.StartMenu, game.gameState);
+
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.DPadRight, Buttons.A);
+                Assert.Equal(GameState.Play_Before, game.gameState);
+                Assert.Equal(GamePlayerState._1p, game.gameplayerState);
+                Assert.False(game.NGPlus);
+                Assert.Equal(1, game.levelIndex);
+
+                game.EnterStage();
+                game.Select(Buttons.Start, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.DPadRight, Buttons.DPadRight, Buttons.A);
+                Assert.Equal(GameState.Menu1pNomSelect, game.gameState);
+                Assert.Equal(0, game.nomStage);
+                game.Select(Buttons.DPadRight, Buttons.A);
+                Assert.Equal(GameState.Play_Before, game.gameState);
+                Assert.Equal(1, game.levelIndex);
+                Assert.Equal(1, game.nomStage);
+
+                game.maxStage = 30;
+                game.EnterStage();
+                game.Select(Buttons.Start, Buttons.DPadDown, Buttons.DPadDown, Buttons.A);
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.DPadDown, Buttons.DPadRight, Buttons.A, Buttons.A);
+                Assert.Equal(GameState.Play_Before, game.gameState);
+                Assert.True(game.NGPlus);
+                Assert.Equal(0, game.levelIndex);
+            }
+        }
+
+        [Fact]
         public void TutorialPlaysItsSixRoomsThenReturnsToTheOnePlayerMenu()
         {
             using (PlatformerGame game = GameRunner.StartAtTitle())
@@ -270,6 +307,30 @@ namespace Duality.Tests
                 game.Exiting += (sender, e) => exiting = true;
                 game.Press(Buttons.Back);
                 Assert.True(exiting);
+            }
+        }
+
+        [Fact]
+        public void SpeedVersusCountsBothWinsAndNextPlaysTheFollowingStageThenExitReturnsToItsGrid()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 3;
+                game.StartVersus(0);
+                Assert.Equal(GamePlayerState._2p_srv, game.gameplayerState);
+                game.WalkToExit();
+                Assert.Equal(1, game.p1Score);
+                Assert.Equal(1, game.p2Score);
+                game.Press(Buttons.A);
+                Assert.Equal(GameState.NextAgainMenu, game.gameState);
+                game.Select(Buttons.DPadUp, Buttons.A);
+                Assert.Equal(GameState.Play, game.gameState);
+                Assert.Equal(1, game.levelIndex);
+
+                game.WalkToExit();
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Menu2pSpdVs, game.gameState);
+                Assert.Equal(1, game.Get<int>("menuItem"));
             }
         }
 
