@@ -154,6 +154,7 @@ namespace Duality
                     if (frameIndex == Animation.FrameCount)
                     {
                         frameIndex--;
+                        result = false;
                     }
                 }
             }
@@ -204,6 +205,7 @@ namespace Duality
                     if (frameIndex == Animation.FrameCount)
                     {
                         frameIndex--;
+                        result = false;
                     }
                 }
             }

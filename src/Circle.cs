@@ -50,7 +50,7 @@ namespace Duality
                                     MathHelper.Clamp(this.Center.Y, rectangle.Top, rectangle.Bottom));
             Vector2 direction = this.Center - v;
             float distanceSquared = direction.LengthSquared();
-            return (distanceSquared > 0 && distanceSquared < this.Radius * this.Radius);
+            return (distanceSquared < this.Radius * this.Radius);
         }
         #endregion // Methods
     }

@@ -268,6 +268,7 @@ namespace Duality
                                 if (Level.Player.GridPosX == gridPos.X + x)
                                 {
                                     myAlertState = AlertState.Alert;
+                                    alertSound.Play();
                                     break;
                                 }
                                 else if (Level.GetCollision((int)gridPos.X + x, (int)gridPos.Y) != TileCollision.Passable)
@@ -307,6 +308,7 @@ namespace Duality
                                 if (Level.armour_player.GridPosX == gridPos.X + x)
                                 {
                                     myAlertState = AlertState.Alert;
+                                    alertSound.Play();
                                     break;
                                 }
                                 else if (Level.GetCollision((int)gridPos.X + x, (int)gridPos.Y) != TileCollision.Passable)

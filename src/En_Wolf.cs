@@ -96,6 +96,7 @@ namespace Duality
                                 if (Level.Player.GridPosX == gridPos.X + i)
                                 {
                                     myAlertState = AlertState.Alert;
+                                    alertSound.Play();
                                 }
                                 else if (Level.GetCollision((int)gridPos.X + i, (int)gridPos.Y) != TileCollision.Passable)
                                 {

@@ -113,7 +113,7 @@ namespace Duality
         {
             this.level = level;
             this.position = position;
-            position.X = position.X + 1.0f;
+            this.position.X = position.X + 1.0f;
         }
 
 

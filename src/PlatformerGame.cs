@@ -1231,6 +1231,9 @@ namespace Duality
                         {
                             menuItem = maxStage;
                         }
+                        if (menuItem > 29){
+                            menuItem = 29;
+                        }
                         toggleButton = true;
                     }
                 } else if (gamePadState.IsButtonDown(Buttons.DPadLeft))
@@ -1248,6 +1251,9 @@ namespace Duality
                         menuItem++;
                         if (menuItem > maxStage) {
                             menuItem = maxStage;
+                        }
+                        if (menuItem > 29){
+                            menuItem = 29;
                         }
                         toggleButton = true;
                     }
@@ -1321,10 +1327,10 @@ namespace Duality
                         }
                         toggleButton = true;
                     }
-                } else if (gamePadState.IsButtonDown(Buttons.A))
+                } else if (gamePadState.IsButtonDown(Buttons.A) && PlayerConnected>=2)
                 {
                     if (!toggleButton) {
-                        gameplayerState = GamePlayerState._2p_srv;
+                        gameplayerState = GamePlayerState._2p_chv;
                         selStage = menuItem;
                         levelIndex = selStage;
                         p1Score = 0;
@@ -1618,7 +1624,7 @@ namespace Duality
                                         gameState = GameState.Play;
                                         menuItem = 0;
                                     }
-                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv)
+                                    else if (gameplayerState == GamePlayerState._2p_srv || gameplayerState == GamePlayerState._2p_cbv || gameplayerState == GamePlayerState._2p_chv)
                                     {
                                         LoadNext2pLevel(false);
                                         gameState = GameState.Play;
@@ -2156,7 +2162,7 @@ namespace Duality
             if (isNext) {
                 levelIndex++;
             }
-            if (maxStage < levelIndex) {
+            if (maxStage < levelIndex && gameplayerState != GamePlayerState._1p_tut) {
                 maxStage = levelIndex;
             }
             if (gameplayerState == GamePlayerState._1p) {

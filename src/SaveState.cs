@@ -108,6 +108,7 @@ namespace Duality
             if (!File.Exists(filename))
             {
                 GlobalSaveState = new SaveState(i_filename);
+                GlobalSaveState.Device = Device;
             }
             else
             {

@@ -954,7 +954,7 @@ namespace Duality {
                 armour_player.Update(gameTime, controlState);
                 UpdateGems(gameTime);
                 Rectangle bounds = Player.BoundingRectangle;
-                if (bounds.Top >= Height * Tile.Height) {
+                if (bounds.Top >= Height * Tile.Height / 2) {
                     OnPlayerKilled(null);
                 }
 
@@ -1240,7 +1240,7 @@ namespace Duality {
                             spriteManager.addSpriteParticle(ExplosionID[(int)enemy.colour], new Vector2(((float)enemy.gridPos.X + 0.5f) * Tile.Width / 2, ((float)enemy.gridPos.Y + 1.5f) * Tile.Height / 2));
                             _enemies[m].isUsed = false;
                             explodeSound.Play();
-                            break;
+                            continue;
                         }
                         continue;
                     }

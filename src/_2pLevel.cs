@@ -527,6 +527,10 @@ namespace Duality
                 _gems2[i].isUsed = false;
                 _activeGems2[i] = -1;
             }
+            collectGems1 = new Gem[5];
+            isGemCollected1 = new bool[5];
+            collectGems2 = new Gem[5];
+            isGemCollected2 = new bool[5];
             LoadTiles(path);
             mainref.Draw();
 
@@ -651,6 +655,7 @@ namespace Duality
                             if (isGemCollected1[i] == false)
                             {
                                 isGemCollected1[i] = true;
+                                gemCounter1++;
                                 Vector2 position1 = new Vector2((x + 1) * Tile.Width / 2, (y + 2) * Tile.Height / 2);
                                 collectGems1[i] = new Gem(gemCounter++, this, position1, x, y, 13);
                                 break;
@@ -658,6 +663,7 @@ namespace Duality
                             else if (isGemCollected2[i] == false)
                             {
                                 isGemCollected2[i] = true;
+                                gemCounter2++;
                                 Vector2 position2 = new Vector2((x + 1) * Tile.Width / 2, (y + 2) * Tile.Height / 2);
                                 collectGems2[i] = new Gem(gemCounter++, this, position2, x, y, 13);
                                 break;
@@ -894,7 +900,7 @@ namespace Duality
                                 gem = _gems2[j];
                                 if (gem.gemID == _activeGems2[i])
                                 {
-                                    if (x == gem.gridPos.X || x == gem.gridPos.X + 1) // added to make gems have width
+                                    if (x >= gem.gridPos.X - 1 && x <= gem.gridPos.X + 1) // added to make gems have width
                                     {
                                         if (y == gem.gridPos.Y || y == gem.gridPos.Y + 1) // added to make gems have width
                                         {
@@ -1310,7 +1316,7 @@ namespace Duality
                     Player1.Update(gameTime);
                     UpdateGems(gameTime);
 
-                    if (Player1.BoundingRectangle.Top >= Height * Tile.Height)
+                    if (Player1.BoundingRectangle.Top >= Height * Tile.Height / 2)
                     {
                         // Killed the player if he falls off of the level.
                         OnPlayerKilled(null);
@@ -1388,7 +1394,7 @@ namespace Duality
                     Player2.Update(gameTime);
                     UpdateGems(gameTime);
 
-                    if (Player2.BoundingRectangle.Top >= Height * Tile.Height)
+                    if (Player2.BoundingRectangle.Top >= Height * Tile.Height / 2)
                     {
                         // Killed the player if he falls off of the level.
                         OnPlayerKilled(null);
@@ -1541,6 +1547,7 @@ namespace Duality
                             if (Player.BoundingRectangle.Intersects(collectGems1[i].BoundingRectangle))
                             {
                                 isGemCollected1[i] = false;
+                                gemCounter1--;
                             }
                         }
                     }
@@ -1621,7 +1628,7 @@ namespace Duality
                                 }
                             }
                             enemies1.RemoveAt(i--);
-                            break;
+                            continue;
                         }
 
                     }
@@ -1660,6 +1667,7 @@ namespace Duality
                             if (Player.BoundingRectangle.Intersects(collectGems2[i].BoundingRectangle))
                             {
                                 isGemCollected2[i] = false;
+                                gemCounter2--;
                             }
                         }
                     }
@@ -1737,16 +1745,16 @@ namespace Duality
                                 }
                             }
                             enemies2.RemoveAt(i--);
-                            break;
+                            continue;
                         }
 
                     }
                     else
                     {
-                        for (int e = 0; e < gems2.Count; e++)
+                        for (int e = 0; e < 200; e++)
                         {
-                            gem = gems2[e];
-                            if (!gem.isFixed)
+                            gem = _gems2[e];
+                            if (gem.isUsed && !gem.isFixed)
                             {
                                 if (gem.BoundingRectangle.Intersects(enemy.BoundingRectangle))
                                 {

@@ -85,5 +85,25 @@ namespace Duality.Tests
                 Assert.Equal(CellColour(1, 2), DrawnColour(device, player));
             }
         }
+
+        [Fact]
+        public void AFinishedAnimationThatDoesNotLoopReportsItHasEnded()
+        {
+            using (PlatformerGame game = GameRunner.Start())
+            using (SpriteBatch batch = new SpriteBatch(game.GraphicsDevice))
+            {
+                GameTime interval = new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(0.15));
+                AnimationPlayer player = new AnimationPlayer();
+                player.PlayAnimation(new Animation(Sheet(game.GraphicsDevice), 0.1f, false, 16, 16, 3));
+                batch.Begin();
+                Assert.True(player.Draw(interval, batch, Vector2.Zero, SpriteEffects.None));
+                Assert.Equal(1, player.FrameIndex);
+                player.FrameIndex = 2;
+                Assert.False(player.Draw(interval, batch, Vector2.Zero, SpriteEffects.None));
+                Assert.False(player.Draw(interval, batch, Vector2.Zero, SpriteEffects.None, 128));
+                Assert.Equal(2, player.FrameIndex);
+                batch.End();
+            }
+        }
     }
 }

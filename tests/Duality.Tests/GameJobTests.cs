@@ -335,6 +335,35 @@ namespace Duality.Tests
         }
 
         [Fact]
+        public void GemVersusEndsOnlyWhenThePlayerAtTheExitHasItsGemsThenReplaysAndExitsToItsGrid()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 30;
+                game.StartVersus(1);
+                Assert.Equal(GamePlayerState._2p_chv, game.gameplayerState);
+                _2pLevel level = LevelText.Load2p(game, "############", "#..........#", "#$$...I..X.#", "############");
+                game.Set("level", level);
+                level.Set("countdown", 0L);
+                Microsoft.Xna.Framework.Point exit = level.Get<Microsoft.Xna.Framework.Point>("exit");
+                Assert.True(level.StepUntil(Buttons.DPadRight, () => level.Player1.IsOnGround && level.Player1.BoundingRectangle.Contains(exit), 60));
+                level.Step(0, 10);
+                Assert.False(level.ReachedExit);
+
+                Assert.True(level.StepUntil(Buttons.DPadLeft, () => !level.isGemCollected1[0] && !level.isGemCollected2[0], 120));
+                Assert.True(level.StepUntil(Buttons.DPadRight, () => level.ReachedExit, 120));
+                Assert.Equal(1, game.p1Score);
+                game.Select(Buttons.A, Buttons.A);
+                Assert.Equal(GameState.Play, game.gameState);
+                Assert.NotSame(level, game.Level());
+
+                game.WalkToExit();
+                game.Select(Buttons.A, Buttons.DPadDown, Buttons.A);
+                Assert.Equal(GameState.Menu2pGemVs, game.gameState);
+            }
+        }
+
+        [Fact]
         public void GemBreakRoundEndsInTheNextAgainMenuAndReplayReloads()
         {
             using (PlatformerGame game = GameRunner.StartAtTitle())

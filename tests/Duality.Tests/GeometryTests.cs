@@ -21,6 +21,7 @@ namespace Duality.Tests
         {
             Rectangle box = new Rectangle(0, 0, 8, 10);
             Assert.True(new Circle(new Vector2(10, 5), 3).Intersects(box));
+            Assert.True(new Circle(new Vector2(4, 5), 3).Intersects(box));
             Assert.False(new Circle(new Vector2(11, 5), 3).Intersects(box));
             Assert.False(new Circle(new Vector2(12, 5), 3).Intersects(box));
         }

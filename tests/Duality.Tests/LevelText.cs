@@ -18,6 +18,11 @@ namespace Duality.Tests
             return new _1pLevel(game, game.Services, Write(lines), "");
         }
 
+        public static _2pLevel Load2p(PlatformerGame game, params string[] lines)
+        {
+            return new _2pLevel(game, game.Services, Write(lines));
+        }
+
         /// <summary>Makes the level the one the game plays, in stage select, its title card dismissed.</summary>
         public static _1pLevel Play(PlatformerGame game, params string[] lines)
         {

@@ -29,7 +29,7 @@ namespace Duality.Tests
                 Assert.Equal(ground, player.Position.Y);
 
                 Assert.True(level.StepUntil(Buttons.DPadRight, () => !player.IsAlive, 300));
-                Assert.True(player.BoundingRectangle.Top >= level.Height * Tile.Height);
+                Assert.InRange(player.BoundingRectangle.Top, level.Height * Tile.Height / 2, level.Height * Tile.Height - 1);
                 Assert.False(level.ReachedExit);
             }
         }
