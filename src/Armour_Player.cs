@@ -670,7 +670,7 @@ namespace Duality
             }
             else if (IsAlive && !IsOnGround)
             {
-                if (!isClimb)
+                if (!isClimb && grabTimer <= 0)
                 {
                     sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, isEmpty], 15);
                     currentAnimation = PlayerAction.Jump;
@@ -686,7 +686,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, isEmpty]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
                 }
             }
             #endregion
@@ -715,7 +715,7 @@ namespace Duality
                 if (isHelplessTimer > 0)
                 {
                     isHelplessTimer -= gameTime.ElapsedGameTime.Milliseconds;
-                    if (isHelplessTimer < 0)
+                    if (isHelplessTimer <= 0)
                     {
                         isHelplessTimer = 0;
                         isArmour = false;
@@ -781,7 +781,7 @@ namespace Duality
                 }
                 else if (IsAlive && !IsOnGround)
                 {
-                    if (!isClimb)
+                    if (!isClimb && grabTimer <= 0)
                     {
                         sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, isEmpty], 15);
                         currentAnimation = PlayerAction.Jump;
@@ -797,7 +797,7 @@ namespace Duality
                     }
                     else
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, isEmpty]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
                     }
                 }
                 #endregion
@@ -1420,6 +1420,7 @@ namespace Duality
                         attackPart = 0;
                         currentAnimation = PlayerAction.Idle;
                         attackCharge = false;
+                        charge02SoundLoop.Stop();
                     }
                     else if (attackTiming >= 600 && attackCharge && attackPart >= 1)
                     {

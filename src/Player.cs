@@ -806,7 +806,7 @@ namespace Duality
             }
             else if (IsAlive && !IsOnGround)
             {
-                if (!isClimb)
+                if (!isClimb && grabTimer <= 0)
                 {
                     sprite.PlayAnimation(animArray[(int)ColourSelf, 2, /*Empty*/ isEmpty], 15);
                     currentAnimation = PlayerAction.Jump;
@@ -822,7 +822,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, /*Empty*/ isEmpty]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, /*Empty*/ 0]);
                 }
             }
 
@@ -944,7 +944,7 @@ namespace Duality
             else if (IsAlive && !IsOnGround)
             {
                 // Animation for jumping
-                if (!isClimb)
+                if (!isClimb && grabTimer <= 0)
                 {
                     sprite.PlayAnimation(animArray[(int)ColourSelf, 2, /*Empty*/ isEmpty], 15);
                     currentAnimation = PlayerAction.Jump;
@@ -965,7 +965,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, /*Empty*/ isEmpty]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, /*Empty*/ 0]);
                 }
             }
 
@@ -1288,7 +1288,7 @@ namespace Duality
                                         Point posInfo = level.GetBounds(tileX, tileY).Center;
                                         level.Gems[level.TargetGem].Position = new Vector2(posInfo.X, posInfo.Y);
                                         level.Gems[level.TargetGem].gridPosX = tileX;
-                                        level.Gems[level.TargetGem].gridPosX = tileY;
+                                        level.Gems[level.TargetGem].gridPosY = tileY;
 
                                         level.Gems[level.TargetGem].isFixed = false;
                                         grabID = -1;
@@ -1306,7 +1306,7 @@ namespace Duality
                                         Point posInfo = level.GetBounds(tileX, tileY).Center;
                                         level.Gems[level.TargetGem].Position = new Vector2(posInfo.X, posInfo.Y);
                                         level.Gems[level.TargetGem].gridPosX = tileX;
-                                        level.Gems[level.TargetGem].gridPosX = tileY;
+                                        level.Gems[level.TargetGem].gridPosY = tileY;
 
                                         level.Gems[level.TargetGem].isFixed = false;
                                         grabID = -1;

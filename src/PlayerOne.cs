@@ -634,7 +634,7 @@ namespace Duality
             if (IsAlive && !IsOnGround)
             {
 
-                if (!isClimb)
+                if (!isClimb && grabTimer <= 0)
                 {
                     sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, isEmpty], 15);
                     currentAnimation = PlayerAction.Jump;
@@ -650,7 +650,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, isEmpty]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
                 }
             }
 
@@ -874,7 +874,7 @@ namespace Duality
                                 Point c = r.Center;
                                 Level.Gems[Level.TargetGem].Position = new Vector2(c.X, c.Y);
                                 Level.Gems[Level.TargetGem].gridPosX = ix;
-                                Level.Gems[Level.TargetGem].gridPosX = iy;
+                                Level.Gems[Level.TargetGem].gridPosY = iy;
                                 Level.Gems[Level.TargetGem].isFixed = false;
                                 grabID = -1;
 
@@ -951,7 +951,7 @@ namespace Duality
                             Point c = r.Center;
                             Level.Gems[Level.TargetGem].Position = new Vector2(c.X, c.Y);
                             Level.Gems[Level.TargetGem].gridPosX = ix;
-                            Level.Gems[Level.TargetGem].gridPosX = iy;
+                            Level.Gems[Level.TargetGem].gridPosY = iy;
                             Level.Gems[Level.TargetGem].isFixed = false;
 
                             if (isOnGround)
@@ -1036,7 +1036,7 @@ namespace Duality
                             Point c = r.Center;
                             Level.Gems[Level.TargetGem].Position = new Vector2(c.X, c.Y);
                             Level.Gems[Level.TargetGem].gridPosX = ix;
-                            Level.Gems[Level.TargetGem].gridPosX = iy;
+                            Level.Gems[Level.TargetGem].gridPosY = iy;
                             Level.Gems[Level.TargetGem].isFixed = false;
 
                             if (isOnGround)
@@ -1197,6 +1197,7 @@ namespace Duality
                         attackPart = 0;
                         currentAnimation = PlayerAction.Idle;
                         attackCharge = false;
+                        charge02SoundLoop.Stop();
                     }
                 }
                 else if (attackTiming >= 600 && attackCharge == true && attackPart >= 1)

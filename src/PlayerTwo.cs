@@ -66,7 +66,7 @@ namespace Duality
 					int left = (int)Math.Round(Position.X - sprite.Origin.X) + localBounds.X - Tile.Width;
 					int top = (int)Math.Round(Position.Y - sprite.Origin.Y) + localBounds.Y + localBounds.Height - Tile.Height;
 
-					return new Rectangle(left, top + 20, localBounds.Width, Tile.Height-20);
+					return new Rectangle(left, top + 20, Tile.Width, Tile.Height-20);
 				}
 			}
 		}
@@ -761,7 +761,7 @@ namespace Duality
 			}
 			else if (IsAlive && !IsOnGround)
 			{
-				if (isClimb == false)
+				if (isClimb == false && grabTimer <= 0)
 				{
 					sprite.PlayAnimation(animArray[(int)ColourSelf, 2, isEmpty], 15);
 					currentAnimation = PlayerAction.Jump;
@@ -779,7 +779,7 @@ namespace Duality
 				}
 				else
 				{
-					sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, isEmpty]);
+					sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
 				}
 			}
 
@@ -1420,6 +1420,7 @@ namespace Duality
 							attackPart = 0;
 							currentAnimation = PlayerAction.Idle;
 							attackCharge = false;
+							charge02SoundLoop.Stop();
 						}
 					}
 					else if (attackTiming >= 600 && attackCharge == true && attackPart >= 1)

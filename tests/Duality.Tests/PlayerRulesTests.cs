@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -132,6 +133,49 @@ namespace Duality.Tests
                 Assert.False(level._gems[0].isFixed);
                 Assert.Equal(11, level._gems[0].gridPosX);
                 Assert.Equal(256, level._gems[0].Position.Y);
+            }
+        }
+
+        [Fact]
+        public void BlockPickedUpInTheAirLeavesThePlayerSteeringBeforeLanding()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 29;
+                _1pLevel level = LevelText.Play(game, "##########", "#I.......#", "######.b.#", "#......B.#", "#......BX#", "##########");
+                Player player = level.Player;
+                level.Step(Buttons.X, 2);
+                Assert.True(level.StepUntil(Buttons.DPadRight | Buttons.X, () => player.isEmpty == 1, 120));
+                Assert.False(player.IsOnGround);
+                float x = player.Position.X;
+                Assert.True(level.StepUntil(Buttons.DPadLeft, () => player.IsOnGround || player.Position.X < x, 60));
+                Assert.False(player.IsOnGround);
+            }
+        }
+
+        [Fact]
+        public void VersusChargeLetGoBeforeItIsReadyStopsItsLoopingSound()
+        {
+            using (PlatformerGame game = GameRunner.StartAtTitle())
+            {
+                game.maxStage = 3;
+                game.StartVersus(0);
+                _2pLevel level = (_2pLevel)game.Level();
+                PlayerTwo player = level.Player1;
+                SoundEffectInstance loop = player.Get<SoundEffectInstance>("charge02SoundLoop");
+                GameTime frame = new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromTicks(166666));
+                while (level.Get<long>("countdown") > 500)
+                    game.Call("Draw", frame);
+                for (int i = 0; i < 120 && loop.State != SoundState.Playing; i++)
+                {
+                    level.Step(Buttons.DPadDown | Buttons.X, 1);
+                    game.Call("Draw", frame);
+                }
+                Assert.Equal(SoundState.Playing, loop.State);
+                Assert.True(player.Get<int>("attackTiming") < 800);
+                level.Step(0, 1);
+                game.Call("Draw", frame);
+                Assert.Equal(SoundState.Stopped, loop.State);
             }
         }
     }
