@@ -85,7 +85,7 @@ namespace Duality
             startLayer = animation.startLayer;
         }
 
-        public void PlayAnimation(Animation animation, bool temp)
+        public void PlayAnimation(Animation animation, bool restart)
         {
             // Start the new animation.
             this.animation = animation;

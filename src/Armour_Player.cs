@@ -2256,7 +2256,7 @@ namespace Duality
             if (gameTime.ElapsedGameTime.TotalMilliseconds == 0)
                 noTime = true;
 
-            int xOffSet = 0;
+            int flipVal = 0;
 
             if (currentAnimation == PlayerAction.Run || currentAnimation == PlayerAction.WallUp)
             {
@@ -2271,10 +2271,10 @@ namespace Duality
 
                         if (lastDirection)
                         {
-                            xOffSet = 1;
+                            flipVal = 1;
                         }
 
-                        level.spriteManager.addSpriteParticle(overlayWallrun, wallrunOvPos, xOffSet);
+                        level.spriteManager.addSpriteParticle(overlayWallrun, wallrunOvPos, flipVal);
                         
                         if (!noTime)
                         {
@@ -2289,9 +2289,9 @@ namespace Duality
                         runOvPos.X -= 100F;
                         if (!lastDirection)
                         {
-                            xOffSet = 1;
+                            flipVal = 1;
                         }
-                        level.spriteManager.addSpriteParticle(overlayRun, runOvPos, xOffSet);
+                        level.spriteManager.addSpriteParticle(overlayRun, runOvPos, flipVal);
 
                         if (!noTime)
                         {
@@ -2318,9 +2318,9 @@ namespace Duality
 
                     if (lastDirection)
                     {
-                        xOffSet = 1;
+                        flipVal = 1;
                     }
-                    level.spriteManager.addSpriteParticle(overlayWalldust, wallrunOvPos, xOffSet);
+                    level.spriteManager.addSpriteParticle(overlayWalldust, wallrunOvPos, flipVal);
                 }
             }
             else

@@ -353,11 +353,11 @@ namespace Duality
             // Update bounding rectangle
             Rectangle tempBoundingRectangle = BoundingRectangle;
 
-            // playerX is the hit-box centre moved back one full hit-box width against the facing
+            // posX is the hit-box centre moved back one full hit-box width against the facing
             // direction. The tests below then look two half-tile columns forward from its column.
-            int playerX = (tempBoundingRectangle.Center.X - localBounds.Width / 1 * (int)direction);
+            int posX = (tempBoundingRectangle.Center.X - localBounds.Width / 1 * (int)direction);
             // Both tile indices are in half-tile units, matching gridPos and HandleCollisions.
-            int tileX = (int)Math.Floor((double)playerX / (double)(Tile.Width / 2));
+            int tileX = (int)Math.Floor((double)posX / (double)(Tile.Width / 2));
             int tileY = (int)Math.Floor((double)Position.Y / (Tile.Height / 2));
 
             if(myAIState == AIState.Passive)
@@ -368,7 +368,7 @@ namespace Duality
                 TileCollision isdeepTraversable = Level.GetCollision(tileX + (int)direction * 2, tileY + 1);
                 // The pause counts down only while the tile at tileY + 1 in the enemy's grid
                 // column is not passable. Otherwise the wall and ledge test runs again and may
-                // restart the pause at a.
+                // restart the pause at pauseLength.
                 if (waitTime > 0 && Level.GetCollision((int)gridPos.X, tileY + 1) != TileCollision.Passable)
                 {
                     // Wait for some amount of time.
@@ -392,7 +392,7 @@ namespace Duality
                     {
                         // movement 0 stops acceleration without zeroing velocity, so the enemy
                         // slides briefly under drag before stopping.
-                        waitTime = a;
+                        waitTime = pauseLength;
                         movement = 0;
                     }
                 }

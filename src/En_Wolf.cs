@@ -321,12 +321,12 @@ namespace Duality
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             
-            Vector2 c = position;
+            Vector2 pos = position;
             Vector2 ZeroPos = new Vector2((float)Math.Round(Position.X), (float)Math.Round(Position.Y));
 
-            c = c + Level.drawTranslate;
+            pos = pos + Level.drawTranslate;
 
-            if (c.X > -Tile.Width && c.X < (Level.screenWidth + Tile.Width) && c.Y > (Level.screenY - Tile.Height) && c.Y < (Level.screenY + Level.screenHeight + Tile.Height))
+            if (pos.X > -Tile.Width && pos.X < (Level.screenWidth + Tile.Width) && pos.Y > (Level.screenY - Tile.Height) && pos.Y < (Level.screenY + Level.screenHeight + Tile.Height))
             { 
                 if (!Level.Player.IsAlive ||
                     Level.ReachedExit ||

@@ -1,8 +1,8 @@
 /*
  * Defines the base enemy, which keeps a level, position, sprite player and colour, and derives a
  * pixel hit box and a half-tile grid cell from the position. By default it walks at a fixed speed,
- * pausing for a seconds and then reversing when a wall or a drop lies ahead. LoadContent has to
- * run before BoundingRectangle, Update or Draw, since they read localBounds and the loaded
+ * pausing for pauseLength seconds and then reversing when a wall or a drop lies ahead. LoadContent
+ * has to run before BoundingRectangle, Update or Draw, since they read localBounds and the loaded
  * animations.
  */
 using System;
@@ -94,7 +94,7 @@ namespace Duality
         /// <summary>
         /// Pause length in seconds; Update copies it into waitTime.
         /// </summary>
-        protected float a = 0.5f;
+        protected float pauseLength = 0.5f;
         protected float MoveSpeed = 128.0f;
         protected float MoveAcceleration = 10000.0f;
         protected float MaxMoveSpeed = 1200.0f;
@@ -159,11 +159,11 @@ namespace Duality
         {
             float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            // playerX is the leading edge, half the hit-box width ahead of Position. The "-
+            // posX is the leading edge, half the hit-box width ahead of Position. The "-
             // (int)direction" is cancelled by the "+ (int)direction" in the tests below, so the
-            // tiles tested lie in the column containing playerX.
-            float playerX = Position.X + localBounds.Width / 2 * (int)direction;
-            int tileX = (int)Math.Floor(playerX / Tile.Width) - (int)direction;
+            // tiles tested lie in the column containing posX.
+            float posX = Position.X + localBounds.Width / 2 * (int)direction;
+            int tileX = (int)Math.Floor(posX / Tile.Width) - (int)direction;
             int tileY = (int)Math.Floor(Position.Y / Tile.Height);
 
             if (waitTime > 0)
@@ -186,7 +186,7 @@ namespace Duality
                 {
                     // Blocked when the leading column has a wall or object one row above tileY, or
                     // nothing solid at tileY.
-                    waitTime = a;
+                    waitTime = pauseLength;
                 }
                 else
                 {

@@ -2498,7 +2498,7 @@ namespace Duality
                                          titleSafeArea.Y + titleSafeArea.Height / 2.0f);
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, 0, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height);
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
-            Texture2D f = null;
+            Texture2D menuOverlay = null;
 
             if (gameState==GameState.Play)
             {
@@ -3290,15 +3290,15 @@ namespace Duality
                 }else if (gameState == GameState.Menu){
                     switch(menuItem) {
                         case 0:
-                            f = menuOverlay0;
+                            menuOverlay = menuOverlay0;
                         break;
 
                         case 1:
-                            f = menuOverlay1;
+                            menuOverlay = menuOverlay1;
                         break;
 
                         case 2:
-                            f = menuOverlay2;
+                            menuOverlay = menuOverlay2;
                         break;
                     }
                 }else if (gameState == GameState.Config){
@@ -3693,10 +3693,10 @@ namespace Duality
             }
 
 
-            if (f!=null)
+            if (menuOverlay!=null)
             {
-                Vector2 position= new Vector2(f.Width, f.Height);
-                spriteBatch.Draw(f, center - position / 2,  Color.White);
+                Vector2 position= new Vector2(menuOverlay.Width, menuOverlay.Height);
+                spriteBatch.Draw(menuOverlay, center - position / 2,  Color.White);
             }
 
             if (PlayerConnected <= 0){

@@ -1337,7 +1337,7 @@ namespace Duality
                                     isEmpty = 0;
                                     grabTimer = 180;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1365,7 +1365,7 @@ namespace Duality
                                     isEmpty = 0;
                                     grabTimer = 180;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1401,7 +1401,7 @@ namespace Duality
                                     isEmpty = 0;
                                     grabTimer = 180;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1429,7 +1429,7 @@ namespace Duality
                                     grabTimer = 180;
                                     isEmpty = 0;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1474,7 +1474,7 @@ namespace Duality
                                     isEmpty = 0;
                                     grabTimer = 180;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1503,7 +1503,7 @@ namespace Duality
                                     isEmpty = 0;
 
                                     // Removing the block from gem list
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1539,7 +1539,7 @@ namespace Duality
                                     isEmpty = 0;
                                     grabTimer = 180;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -1567,7 +1567,7 @@ namespace Duality
                                     isEmpty = 0;
                                     grabTimer = 180;
 
-                                    for (int i = 0; i < MaxWallJumpTime; i++)
+                                    for (int i = 0; i < 200; i++)
                                     {
                                         if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                         {
@@ -2709,7 +2709,7 @@ namespace Duality
                                     {
                                         isGrab = 5;
 
-                                        for (int i = 0; i < MaxWallJumpTime; i++)
+                                        for (int i = 0; i < 200; i++)
                                         {
                                             if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                             {
@@ -2739,7 +2739,7 @@ namespace Duality
                                         {
                                             isGrab = 5;
 
-                                            for (int i = 0; i < MaxWallJumpTime; i++)
+                                            for (int i = 0; i < 200; i++)
                                             {
                                                 if (level._gems[i].isUsed == true && level._gems[i].gemID == grabID)
                                                 {

@@ -615,20 +615,20 @@ namespace Duality
 			#endregion
 
 			// Set the player's size
-			int gapX = 39;
-			int gapX2 = (99 - gapX) / 2;
-			int gapY = 84;
-			int gapY2 = 95 - gapY;
-			realLeft = gapX2;
-			realRight = -gapX2;
-			realTop = gapY2;
+			int width = 39;
+			int left = (99 - width) / 2;
+			int height = 84;
+			int top = 95 - height;
+			realLeft = left;
+			realRight = -left;
+			realTop = top;
 
 			boundLeft = realLeft;
 			boundRight = realRight;
 			boundTop = realTop;
 
 			//Init isGrab
-			localBounds = new Rectangle(gapX2, gapY2, gapX, gapY);
+			localBounds = new Rectangle(left, top, width, height);
 			isGrab = 0;
 			pastGrab = 0;
 
@@ -2319,18 +2319,18 @@ namespace Duality
 			{
 				isPause = true;
 			}
-			bool isReplayed;
+			bool isPlaying;
 			if (isGhost || (isHitTimer > 0 && isAlive == true))
 			{
-				isReplayed = sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, flip, 196);
+				isPlaying = sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, flip, 196);
 			}
 			else
 			{
-				isReplayed = sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, flip);
+				isPlaying = sprite.Draw(gameTime, spriteBatch, Position + level.drawTranslate, flip);
 			}
 
 			//Switches to recovery
-			if (isHelplessTimer > 0 && isAlive && isOnGround && !isReplayed)
+			if (isHelplessTimer > 0 && isAlive && isOnGround && !isPlaying)
 			{
 				currentAnimation = PlayerAction.isRecover;
 				sprite.PlayAnimation(animArray[(int)ColourSelf, 18, isEmpty]);

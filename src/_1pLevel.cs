@@ -1146,7 +1146,7 @@ namespace Duality {
 
         private bool UpdateCollision() {
             int i, j, k, h;
-            int l, m, n, o, p, q;
+            int l, m, attackDirection, sprID, crushSprID;
             Rectangle bounds;
             //Text Signs
             for (h = 0; h < 9; h++) {
@@ -1222,18 +1222,18 @@ namespace Duality {
                     //Striking an active enemy
                     if (enemy.BoundingRectangle.Intersects(Player.AttackBoundingRectangle) && Player.hitAttack() != 0) {
                         if (Player.Position.X < enemy.Position.X) {
-                            o = 6;
+                            attackDirection = 6;
                             spriteManager.addSpriteParticle(HitSparkID[(int)Player.ColourSelf], enemy.Position + new Vector2(0, -Tile.Height), 0);
                         } else {
-                            o = 4;
+                            attackDirection = 4;
                             spriteManager.addSpriteParticle(HitSparkID[(int)Player.ColourSelf], enemy.Position + new Vector2(0, -Tile.Height), 1);
                         }
-                        if (enemy.onHit(Player.hitAttack(), Player.ColourSelf, o)) {
-                            p = 3;
-                            if (enemy.colour == ColourType.Blue) p += 1;
+                        if (enemy.onHit(Player.hitAttack(), Player.ColourSelf, attackDirection)) {
+                            sprID = 3;
+                            if (enemy.colour == ColourType.Blue) sprID += 1;
                             for (i = 0; i < 200; i++) {
                                 if (!_gems[i].isUsed) {
-                                    _gems[i] = new Gem((gemCounter++), this, new Vector2((int)(enemy.gridPos.X + 1) * Tile.Width / 2, (int)(enemy.gridPos.Y + 2) * Tile.Height / 2), (int)(enemy.gridPos.X + 1), (int)(enemy.gridPos.Y + 2), p, (enemy.direction == FaceDirection.Right));
+                                    _gems[i] = new Gem((gemCounter++), this, new Vector2((int)(enemy.gridPos.X + 1) * Tile.Width / 2, (int)(enemy.gridPos.Y + 2) * Tile.Height / 2), (int)(enemy.gridPos.X + 1), (int)(enemy.gridPos.Y + 2), sprID, (enemy.direction == FaceDirection.Right));
                                     break;
                                 }
                             }
@@ -1253,10 +1253,10 @@ namespace Duality {
                             gem = _gems[i];
                             if (!gem.isFixed) {
                                 if (gem.BoundingRectangle.Intersects(enemy.BoundingRectangle)) {
-                                    q = 3;
-                                    if (enemy.colour == ColourType.Red) q++;
+                                    crushSprID = 3;
+                                    if (enemy.colour == ColourType.Red) crushSprID++;
                                     if (enemy.direction < 0)
-                                        q += 2;
+                                        crushSprID += 2;
                                     spriteManager.addSpriteParticle(ExplosionID[(int)enemy.colour], new Vector2(((float)enemy.gridPos.X + 0.5f) * Tile.Width / 2, ((float)enemy.gridPos.Y + 1.5f) * Tile.Height / 2));
                                     _enemies[m].isUsed = false;
                                     explodeSound.Play();

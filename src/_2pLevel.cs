@@ -1972,15 +1972,15 @@ namespace Duality
         }
 
         /// Called when the player reaches the level's exit.
-        private void OnExitReached(int i)
+        private void OnExitReached(int playerNum)
         {
-            if (i == 1)
+            if (playerNum == 1)
             {
                 Player1.OnReachedExit();
                 mainref.p1Score++;
                 reachedExit1 = true;
             }
-            if (i == 2)
+            if (playerNum == 2)
             {
                 Player2.OnReachedExit();
                 mainref.p2Score++;
@@ -2361,9 +2361,9 @@ namespace Duality
             }
             if (countdown > 2000)
             {
-                int l = (mainref.levelIndex%5+1);
-                int m = (mainref.levelIndex - (mainref.levelIndex % 5))/5 + 1;
-                scoreString = m.ToString()+"-"+l.ToString();
+                int levelKey = (mainref.levelIndex%5+1);
+                int levelGroup = (mainref.levelIndex - (mainref.levelIndex % 5))/5 + 1;
+                scoreString = levelGroup.ToString()+"-"+levelKey.ToString();
                 FontOrigin = centerfont.MeasureString(scoreString) / 2f;
                 DrawShadowedString(spriteBatch, centerfont, scoreString, new Vector2(centerOfScreen.X - FontOrigin.X, centerOfScreen.Y - FontOrigin.Y), Color.Yellow);
             }
