@@ -342,160 +342,160 @@ namespace Duality
             overlayArray = new Animation[3, 11];
 
             //Armour
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Idle, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Idle, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Run, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Run, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_empty"),
                 0.03f, true, 100, 100, 20, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Jump, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Jump, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_empty"),
                 0.03f, false, 100, 100, 31, 4);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Idle, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_full"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Idle, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_full"),
                 0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Run, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_full"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Run, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_full"),
                 0.03f, true, 100, 100, 20, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Jump, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Jump, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
                 0.03f, false, 100, 100, 31, 4);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Die, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Die, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
                 0.03f, false, 100, 100, 9, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Die, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Die, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
                 0.03f, false, 100, 100, 9, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.isRecover, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.isRecover, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.isRecover, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.isRecover, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 4);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.Attack, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackstring_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.Attack, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackstring_empty"),
                 0.03f, false, 100, 100, 60, 6);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.AttackCharge, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargestart_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.AttackCharge, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargestart_empty"),
                 0.03f, false, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.AttackChargeHit, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargeend_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.AttackChargeHit, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargeend_empty"),
                 0.03f, false, 100, 100, 20, 2);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.PickGround, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.PickGround, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
                 0.03f, false, 100, 100, 6, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.PickAir, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.PickAir, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
                 0.03f, false, 100, 100, 6, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowGround, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowGround, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
                 0.03f, false, 100, 100, 16, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowAir, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
-                0.03f, false, 100, 100, 16, 2);
-
-            animArray[(int)ColourType.Blue, (int)PlayerAction.PickGround, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
-                0.03f, false, 100, 100, 6, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.PickAir, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
-                0.03f, false, 100, 100, 6, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowGround, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
-                0.03f, false, 100, 100, 16, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowAir, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowAir, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
                 0.03f, false, 100, 100, 16, 2);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.WallCling, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallcling"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.PickGround, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
+                0.03f, false, 100, 100, 6, 2);
+            animArray[(int)ColourType.Blue, (int)PlayerAction.PickAir, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
+                0.03f, false, 100, 100, 6, 2);
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowGround, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
+                0.03f, false, 100, 100, 16, 2);
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ThrowAir, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
+                0.03f, false, 100, 100, 16, 2);
+
+            animArray[(int)ColourType.Blue, (int)PlayerAction.WallCling, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallcling"),
                 0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.WallDown, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walldown"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.WallDown, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walldown"),
                 0.03f, true, 100, 100, 1, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.WallUp, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallup"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.WallUp, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallup"),
                 0.03f, true, 100, 100, 20, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.WallJump, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walljump"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.WallJump, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walljump"),
                 0.03f, false, 100, 100, 31, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.WallJump, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.WallJump, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
                 0.03f, false, 100, 100, 31, 4);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapOut, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapOut, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapOut, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapOut, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourReturn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourReturn, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 2);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourReturn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourReturn, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 2);
 
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourRise, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourRise, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourRise, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
-                0.03f, true, 100, 100, 40, 4);
-
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapIn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
-                0.03f, true, 100, 100, 40, 4);
-            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapIn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourRise, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 4);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.Idle, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapIn, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+                0.03f, true, 100, 100, 40, 4);
+            animArray[(int)ColourType.Blue, (int)PlayerAction.ArmourSwapIn, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+                0.03f, true, 100, 100, 40, 4);
+
+            animArray[(int)ColourType.Red, (int)PlayerAction.Idle, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.Run, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Run, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_empty"),
                 0.03f, true, 100, 100, 20, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.Jump, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Jump, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_empty"),
                 0.03f, false, 100, 100, 31, 6);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.Idle, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_full"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Idle, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_full"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.Run, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_full"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Run, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/run_full"),
                 0.03f, true, 100, 100, 20, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.Jump, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Jump, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
                 0.03f, false, 100, 100, 31, 6);            
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.Die, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Die, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
                 0.03f, false, 100, 100, 9, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.Die, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Die, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavystart"),
                 0.03f, false, 100, 100, 9, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.isRecover, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.isRecover, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.isRecover, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.isRecover, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/hitheavyend"),
                 0.03f, false, 100, 100, 33, 6);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.Attack, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackstring_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.Attack, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackstring_empty"),
                 0.03f, false, 100, 100, 60, 9);
-            animArray[(int)ColourType.Red, (int)PlayerAction.AttackCharge, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargestart_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.AttackCharge, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargestart_empty"),
                 0.03f, false, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.AttackChargeHit, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargeend_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.AttackChargeHit, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/attackchargeend_empty"),
                 0.03f, false, 100, 100, 20, 3);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.PickGround, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.PickGround, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
                 0.03f, false, 100, 100, 6, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.PickAir, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.PickAir, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
                 0.03f, false, 100, 100, 6, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowGround, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowGround, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
                 0.03f, false, 100, 100, 16, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowAir, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
-                0.03f, false, 100, 100, 16, 3);
-
-            animArray[(int)ColourType.Red, (int)PlayerAction.PickGround, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
-                0.03f, false, 100, 100, 6, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.PickAir, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
-                0.03f, false, 100, 100, 6, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowGround, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
-                0.03f, false, 100, 100, 16, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowAir, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowAir, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
                 0.03f, false, 100, 100, 16, 3);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.WallCling, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallcling"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.PickGround, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupground"),
+                0.03f, false, 100, 100, 6, 3);
+            animArray[(int)ColourType.Red, (int)PlayerAction.PickAir, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/pickupair"),
+                0.03f, false, 100, 100, 6, 3);
+            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowGround, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwground"),
+                0.03f, false, 100, 100, 16, 3);
+            animArray[(int)ColourType.Red, (int)PlayerAction.ThrowAir, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/throwair"),
+                0.03f, false, 100, 100, 16, 3);
+
+            animArray[(int)ColourType.Red, (int)PlayerAction.WallCling, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallcling"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.WallDown, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walldown"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.WallDown, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walldown"),
                 0.03f, true, 100, 100, 1, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.WallUp, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallup"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.WallUp, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/wallup"),
                 0.03f, true, 100, 100, 20, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.WallJump, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walljump"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.WallJump, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/walljump"),
                 0.03f, false, 100, 100, 31, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.WallJump, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.WallJump, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/jump_full"),
                 0.03f, false, 100, 100, 31, 6);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapOut, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapOut, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapOut, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapOut, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourReturn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourReturn, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 3);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourReturn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourReturn, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/intoblock"),
                 0.03f, true, 100, 100, 16, 3);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourRise, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourRise, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourRise, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourRise, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
 
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapIn, (int)_Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapIn, _Empty] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
-            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapIn, (int)_Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
+            animArray[(int)ColourType.Red, (int)PlayerAction.ArmourSwapIn, _Full] = new Animation(Level.Content.Load<Texture2D>("2p/Sprites/Player/idle_empty"),
                 0.03f, true, 100, 100, 40, 6);
 
             //Overlays
@@ -608,7 +608,7 @@ namespace Duality
 
         public override void Update(GameTime gameTime)
         {
-            if (((_1pLevel)level).controlState != ControlState.Split_Armour) { return; }
+            if (level.controlState != ControlState.Split_Armour) { return; }
 
             previousDirection = lastDirection;
 
@@ -2227,7 +2227,7 @@ namespace Duality
         /// </summary>
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            if (((_1pLevel)level).controlState == ControlState.Split_Armour)
+            if (level.controlState == ControlState.Split_Armour)
             {
                 // Flip the sprite to face the way we are moving.
                 if (Velocity.X < 0)

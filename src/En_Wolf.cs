@@ -58,7 +58,7 @@ namespace Duality
             // Calculate bounds within texture size.            
             sprite.PlayAnimation(idleAnimation);
 
-            int width = (int)(40);
+            int width = 40;
             int left = (100 - width) / 2;
             int height = 102;
             int top = 123 - height;

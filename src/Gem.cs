@@ -746,8 +746,7 @@ namespace Duality
                 for (int x = leftTile; x <= rightTile; ++x)
                 {
                     // If this tile is collidable,
-                    int tempx = x; int tempy = y;
-                    TileCollision collision = this.Level.GetCollisionWithoutID(gemID, tempx, tempy, 1, 1); //get collision id 
+                    TileCollision collision = this.Level.GetCollisionWithoutID(gemID, x, y, 1, 1); //get collision id 
 
                     if (toLock && y == this.gridPosY && x == this.gridPosX + this.Direction && Direction != 0)
                     {

@@ -2413,8 +2413,7 @@ namespace Duality
             Vector2 center;
             if (isLoading)
             {
-                Viewport viewport = GraphicsDevice.Viewport;
-                titleSafeArea = viewport.TitleSafeArea;
+                titleSafeArea = GraphicsDevice.Viewport.TitleSafeArea;
                 hudLocation = new Vector2(titleSafeArea.X, titleSafeArea.Y);
                 center = new Vector2(titleSafeArea.X + titleSafeArea.Width / 2.0f,
                                      titleSafeArea.Y + titleSafeArea.Height / 2.0f);
@@ -2594,7 +2593,7 @@ namespace Duality
                             break;
                     }
                     var sourceRectangle = new Rectangle(0, 0, 25, 25);
-                    spriteBatch.Draw(select, menuPos + center, sourceRectangle, new Color(Color.White,(Single)((1000 - fadeTimer) / 1000f)));
+                    spriteBatch.Draw(select, menuPos + center, sourceRectangle, new Color(Color.White,(1000 - fadeTimer) / 1000f));
                 }else if (gameState == GameState.Menu1p)
                 {
                     Vector2 position= new Vector2(startmenuOverlay0.Width, startmenuOverlay0.Height);

@@ -1041,8 +1041,8 @@ namespace Duality
             {
                 Rectangle bounds = BoundingRectangle;
 
-                double x = Math.Floor((double)((float)bounds.Center.X / (float)(Tile.Width / 2)));
-                double y = Math.Floor((double)((float)bounds.Bottom / (float)(Tile.Height / 2))) - 1;
+                double x = Math.Floor((float)bounds.Center.X / (float)(Tile.Width / 2));
+                double y = Math.Floor((float)bounds.Bottom / (float)(Tile.Height / 2)) - 1;
 
                 return new Vector2((float)x, (float)y);
             }
@@ -1706,7 +1706,7 @@ namespace Duality
                     if (!isArmour && currentAnimation == PlayerAction.Idle && isOnGround && lastDirection && level.GetCollision(GridPosX + 1, GridPosY - 1, 2, 2) == TileCollision.Passable)
                     {
                         isArmour = true;
-                        level.callPlayerAction(PlayerAction.ArmourRise, new Vector2((float)((GridPosX + 2) * Tile.Width / 2), position.Y), GridPosX + 2, GridPosY, true);
+                        level.callPlayerAction(PlayerAction.ArmourRise, new Vector2((GridPosX + 2) * Tile.Width / 2, position.Y), GridPosX + 2, GridPosY, true);
 
                         if (ColourSelf == ColourType.Red)
                         {
@@ -1720,7 +1720,7 @@ namespace Duality
                     else if (!isArmour && currentAnimation == PlayerAction.Idle && isOnGround && !lastDirection && level.GetCollision(GridPosX - 2, GridPosY - 1, 2, 2) == TileCollision.Passable)
                     {
                         isArmour = true;
-                        level.callPlayerAction(PlayerAction.ArmourRise, new Vector2((float)((GridPosX - 1) * Tile.Width / 2), position.Y), GridPosX - 1, GridPosY, false);
+                        level.callPlayerAction(PlayerAction.ArmourRise, new Vector2((GridPosX - 1) * Tile.Width / 2, position.Y), GridPosX - 1, GridPosY, false);
 
                         if (ColourSelf == ColourType.Red)
                         {
@@ -2818,7 +2818,7 @@ namespace Duality
 
         public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            if ((((_1pLevel)level).controlState != ControlState.Solo) && (((_1pLevel)level).controlState != ControlState.Split_Player))
+            if ((level.controlState != ControlState.Solo) && (level.controlState != ControlState.Split_Player))
             {
                 return;
             }

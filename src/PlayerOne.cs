@@ -870,8 +870,7 @@ namespace Duality
                             if (Level.GetCollisionWithoutID(grabID, ix, iy) == TileCollision.Passable)
                             {
                                 isGrab = 6;
-                                Rectangle r = Level.GetBounds(ix, iy);
-                                Point c = r.Center;
+                                Point c = Level.GetBounds(ix, iy).Center;
                                 Level.Gems[Level.TargetGem].Position = new Vector2(c.X, c.Y);
                                 Level.Gems[Level.TargetGem].gridPosX = ix;
                                 Level.Gems[Level.TargetGem].gridPosY = iy;
@@ -947,8 +946,7 @@ namespace Duality
                             isGrab = 6;
                             isEmpty = _Empty;
                             grabTimer = 180;
-                            Rectangle r = Level.GetBounds(ix, iy);
-                            Point c = r.Center;
+                            Point c = Level.GetBounds(ix, iy).Center;
                             Level.Gems[Level.TargetGem].Position = new Vector2(c.X, c.Y);
                             Level.Gems[Level.TargetGem].gridPosX = ix;
                             Level.Gems[Level.TargetGem].gridPosY = iy;
@@ -1032,8 +1030,7 @@ namespace Duality
                             isGrab = 6;
                             grabTimer = 180;
                             isEmpty = _Empty;
-                            Rectangle r = Level.GetBounds(ix, iy);
-                            Point c = r.Center;
+                            Point c = Level.GetBounds(ix, iy).Center;
                             Level.Gems[Level.TargetGem].Position = new Vector2(c.X, c.Y);
                             Level.Gems[Level.TargetGem].gridPosX = ix;
                             Level.Gems[Level.TargetGem].gridPosY = iy;

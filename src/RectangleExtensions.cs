@@ -51,7 +51,7 @@ namespace Duality
 
         public static Vector2 GetBottomCenter(this Rectangle rect)
         {
-            return new Vector2(rect.X + rect.Width / 2.0f, (float)rect.Bottom);
+            return new Vector2(rect.X + rect.Width / 2.0f, rect.Bottom);
         }
     }
 }

@@ -1237,7 +1237,7 @@ namespace Duality {
                                     break;
                                 }
                             }
-                            spriteManager.addSpriteParticle(ExplosionID[(int)enemy.colour], new Vector2(((float)enemy.gridPos.X + 0.5f) * Tile.Width / 2, ((float)enemy.gridPos.Y + 1.5f) * Tile.Height / 2));
+                            spriteManager.addSpriteParticle(ExplosionID[(int)enemy.colour], new Vector2((enemy.gridPos.X + 0.5f) * Tile.Width / 2, (enemy.gridPos.Y + 1.5f) * Tile.Height / 2));
                             _enemies[m].isUsed = false;
                             explodeSound.Play();
                             continue;
@@ -1257,7 +1257,7 @@ namespace Duality {
                                     if (enemy.colour == ColourType.Red) crushSprID++;
                                     if (enemy.direction < 0)
                                         crushSprID += 2;
-                                    spriteManager.addSpriteParticle(ExplosionID[(int)enemy.colour], new Vector2(((float)enemy.gridPos.X + 0.5f) * Tile.Width / 2, ((float)enemy.gridPos.Y + 1.5f) * Tile.Height / 2));
+                                    spriteManager.addSpriteParticle(ExplosionID[(int)enemy.colour], new Vector2((enemy.gridPos.X + 0.5f) * Tile.Width / 2, (enemy.gridPos.Y + 1.5f) * Tile.Height / 2));
                                     _enemies[m].isUsed = false;
                                     explodeSound.Play();
                                     break;

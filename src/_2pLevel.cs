@@ -2109,7 +2109,7 @@ namespace Duality
 
             spriteBatch.GraphicsDevice.ScissorRectangle = new Rectangle(0, 0, mainref.GraphicsDevice.Viewport.Width, mainref.GraphicsDevice.Viewport.Height / 2);
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
-            Vector2 tileOffset = new Vector2((float)layers1[0].Width, (float)layers1[0].Height);
+            Vector2 tileOffset = new Vector2(layers1[0].Width, layers1[0].Height);
             for (int i = 0; (i * layers1[0].Width * 4) < (Tile.Width / 2) * tiles1.GetLength(0); i++)
             {
                 for (int j = 0; (j * layers1[0].Height * 4) < (Tile.Height / 2) * tiles1.GetLength(1); j++)
@@ -2123,7 +2123,7 @@ namespace Duality
                     else if (i % 2 == 0 && j % 2 == 1)
                         spriteBatch.Draw(layers1[0], tileOffset + drawTranslate, null, Color.White, 0.0f, new Vector2(0.0f, 0.0f), 4.0f, SpriteEffects.FlipVertically, 0.0f);
                     else
-                        spriteBatch.Draw(layers1[0], tileOffset + drawTranslate + new Vector2((float)layers1[0].Width * 4, (float)layers1[0].Height * 4), null, Color.White, MathHelper.Pi, new Vector2(0.0f, 0.0f), 4.0f, SpriteEffects.None, 0.0f);
+                        spriteBatch.Draw(layers1[0], tileOffset + drawTranslate + new Vector2(layers1[0].Width * 4, layers1[0].Height * 4), null, Color.White, MathHelper.Pi, new Vector2(0.0f, 0.0f), 4.0f, SpriteEffects.None, 0.0f);
                 }
             }
             
@@ -2259,7 +2259,7 @@ namespace Duality
             drawTranslate = -drawTranslate;
             drawTranslate.Y += mainref.GraphicsDevice.Viewport.Height / 2f;
 
-            tileOffset = new Vector2((float)layers1[0].Width, (float)layers1[0].Height);
+            tileOffset = new Vector2(layers1[0].Width, layers1[0].Height);
             for (int i = 0; (i * layers2[0].Width * 4) < (Tile.Width / 2) * tiles2.GetLength(0); i++)
             {
                 for (int j = 0; (j * layers2[0].Height * 4) < (Tile.Height / 2) * tiles2.GetLength(1); j++)
@@ -2273,7 +2273,7 @@ namespace Duality
                     else if (i % 2 == 0 && j % 2 == 1)
                         spriteBatch.Draw(layers2[0], tileOffset + drawTranslate, null, Color.White, 0.0f, new Vector2(0.0f, 0.0f), 4.0f, SpriteEffects.FlipVertically, 0.0f);
                     else
-                        spriteBatch.Draw(layers2[0], tileOffset + drawTranslate + new Vector2((float)layers2[0].Width * 4, (float)layers2[0].Height * 4), null, Color.White, MathHelper.Pi, new Vector2(0.0f, 0.0f), 4.0f, SpriteEffects.None, 0.0f);
+                        spriteBatch.Draw(layers2[0], tileOffset + drawTranslate + new Vector2(layers2[0].Width * 4, layers2[0].Height * 4), null, Color.White, MathHelper.Pi, new Vector2(0.0f, 0.0f), 4.0f, SpriteEffects.None, 0.0f);
                 }
             }
 
