@@ -636,17 +636,17 @@ namespace Duality
                 {
                     if (currentAnimation == PlayerAction.Attack && attackPart > 0)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
                         currentAnimation = PlayerAction.Attack;
                     }
                     else if (currentAnimation == PlayerAction.AttackCharge)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, _Empty]);
                         currentAnimation = PlayerAction.AttackCharge;
                     }
                     else if (currentAnimation == PlayerAction.AttackChargeHit)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, _Empty]);
                         currentAnimation = PlayerAction.AttackChargeHit;
                     }
                     else if (grabTimer > 0)
@@ -686,7 +686,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
                 }
             }
             #endregion
@@ -747,17 +747,17 @@ namespace Duality
                     {
                         if (currentAnimation == PlayerAction.Attack && attackPart > 0)
                         {
-                            sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+                            sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
                             currentAnimation = PlayerAction.Attack;
                         }
                         else if (currentAnimation == PlayerAction.AttackCharge)
                         {
-                            sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, 0]);
+                            sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, _Empty]);
                             currentAnimation = PlayerAction.AttackCharge;
                         }
                         else if (currentAnimation == PlayerAction.AttackChargeHit)
                         {
-                            sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, 0]);
+                            sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, _Empty]);
                             currentAnimation = PlayerAction.AttackChargeHit;
                         }
                         else if (grabTimer > 0)
@@ -797,7 +797,7 @@ namespace Duality
                     }
                     else
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
                     }
                 }
                 #endregion
@@ -858,7 +858,7 @@ namespace Duality
             {
                 isHelplessTimer = 1500;
                 currentAnimation = PlayerAction.Die;
-                sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+                sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
             }
             return false;
         }
@@ -1487,7 +1487,7 @@ namespace Duality
                     currentAnimation = PlayerAction.Attack;
                     if (attackTiming == 0)
                     {
-                        sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+                        sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
                     }
                 }
                 else if (attackCharge)
@@ -1499,7 +1499,7 @@ namespace Duality
                         currentAnimation = PlayerAction.AttackCharge;
                         if (attackTiming == 0)
                         {
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, _Empty]);
                             overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 2]);
                             currentOverlay = PlayerOverlay.Charge1;
                         }
@@ -1511,7 +1511,7 @@ namespace Duality
                         currentAnimation = PlayerAction.AttackChargeHit;
                         if (attackTiming == 0)
                         {
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, _Empty]);
                             overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 4]);
                             currentOverlay = PlayerOverlay.Charge3;
                         }
@@ -1659,14 +1659,14 @@ namespace Duality
                         if (toggleDown)
                         {
                             movementY = 1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallDown;
                             isWallrunOv = false;
                         }
                         else if (toggleUp)
                         {
                             movementY = -1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, _Empty]);
                             currentAnimation = PlayerAction.WallUp;
                             if (!isWallrunOv)
                             {
@@ -1676,7 +1676,7 @@ namespace Duality
                         else
                         {
                             movementY = 0;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallCling;
                             isWallrunOv = false;
                         }
@@ -1718,14 +1718,14 @@ namespace Duality
                         if (toggleDown)
                         {
                             movementY = 1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallDown;
                             isWallrunOv = true;
                         }
                         else if (toggleUp)
                         {
                             movementY = -1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, _Empty]);
                             currentAnimation = PlayerAction.WallUp;
                             if (!isWallrunOv)
                             {
@@ -1735,7 +1735,7 @@ namespace Duality
                         else
                         {
                             movementY = 0;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallCling;
                             isWallrunOv = false;
                         }
@@ -1957,7 +1957,7 @@ namespace Duality
                         }
                     }
                     jumpTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, 0]);
+                    sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, _Empty]);
                     currentAnimation = PlayerAction.Jump;
                 }
                 if (isHighJump && (0.0f < jumpTime && jumpTime <= MaxHighJumpTime))
@@ -2210,7 +2210,7 @@ namespace Duality
                 }
             }
             isAlive = false;
-            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Die, 0]);
+            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Die, _Empty]);
         }
 
         /// <summary>
@@ -2218,7 +2218,7 @@ namespace Duality
         /// </summary>
         public void OnReachedExit()
         {
-            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
         }
         #region Drawing
 

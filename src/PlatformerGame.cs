@@ -149,7 +149,7 @@ namespace Duality
             SplashContent = new ContentManager(Services, "Content");
 
             // target 60FPS
-            TargetElapsedTime = TimeSpan.FromTicks(166666);
+            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / TargetFrameRate);
         }
 
         protected override void LoadContent()

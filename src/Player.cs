@@ -168,7 +168,7 @@ namespace Duality
 
         // For bound. 1: empty, 2: fullActions
         private Animation lastAnim;
-        public int isEmpty = 0;
+        public int isEmpty = _Empty;
 
         private int grabTimer;
 
@@ -497,7 +497,7 @@ namespace Duality
             // Player 1
             LoadContent();
 
-            isEmpty = 0;
+            isEmpty = _Empty;
 
             // Controls Options
             AttackButton = SaveClass.GlobalSaveState.Btn_1pAttack;
@@ -730,7 +730,7 @@ namespace Duality
             Position = position;
             Velocity = Vector2.Zero;
             isAlive = true;
-            isEmpty = 0;
+            isEmpty = _Empty;
             sprite.PlayAnimation(animArray[1, 0, isEmpty]);
             isHitTimer = 0;
             isHelplessTimer = 0;
@@ -822,7 +822,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, /*Empty*/ 0]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
                 }
             }
 
@@ -965,7 +965,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, /*Empty*/ 0]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
                 }
             }
 
@@ -1009,7 +1009,7 @@ namespace Duality
                 }
 
                 // Play animation
-                isEmpty = 1;
+                isEmpty = _Full;
 
                 if (isOnGround)
                 {
@@ -1334,7 +1334,7 @@ namespace Duality
                                 if ((movement != 0) && level.GetCollisionWithoutID(grabID, tileX, tileY - 1) == TileCollision.Passable)
                                 {
                                     isGrab = 5;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
                                     grabTimer = 180;
 
                                     for (int i = 0; i < 200; i++)
@@ -1362,7 +1362,7 @@ namespace Duality
                                 else if (level.GetCollisionWithoutID(grabID, tileX, tileY) == TileCollision.Passable)
                                 {
                                     isGrab = 6;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
                                     grabTimer = 180;
 
                                     for (int i = 0; i < 200; i++)
@@ -1398,7 +1398,7 @@ namespace Duality
                                 if ((movement != 0) && level.GetCollisionWithoutID(grabID, tileX, tileY - 1) == TileCollision.Passable)
                                 {
                                     isGrab = 5;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
                                     grabTimer = 180;
 
                                     for (int i = 0; i < 200; i++)
@@ -1427,7 +1427,7 @@ namespace Duality
                                 {
                                     isGrab = 6;
                                     grabTimer = 180;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
 
                                     for (int i = 0; i < 200; i++)
                                     {
@@ -1471,7 +1471,7 @@ namespace Duality
                                 if ((movement != 0) && level.GetCollisionWithoutID(grabID, tileX, tileY - 1) == TileCollision.Passable)
                                 {
                                     isGrab = 5;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
                                     grabTimer = 180;
 
                                     for (int i = 0; i < 200; i++)
@@ -1500,7 +1500,7 @@ namespace Duality
                                 {
                                     isGrab = 6;
                                     grabTimer = 180;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
 
                                     // Removing the block from gem list
                                     for (int i = 0; i < 200; i++)
@@ -1536,7 +1536,7 @@ namespace Duality
                                 if ((movement != 0) && level.GetCollisionWithoutID(grabID, tileX, tileY - 1) == TileCollision.Passable)
                                 {
                                     isGrab = 5;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
                                     grabTimer = 180;
 
                                     for (int i = 0; i < 200; i++)
@@ -1564,7 +1564,7 @@ namespace Duality
                                 else if (level.GetCollisionWithoutID(grabID, tileX, tileY) == TileCollision.Passable)
                                 {
                                     isGrab = 6;
-                                    isEmpty = 0;
+                                    isEmpty = _Empty;
                                     grabTimer = 180;
 
                                     for (int i = 0; i < 200; i++)
@@ -2158,7 +2158,7 @@ namespace Duality
                         {
                             movementY = 1;
 
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, 19, /*Empty*/ 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, 19, _Empty]);
                             currentAnimation = PlayerAction.WallDown;
 
                             isWallrunOv = false;
@@ -2169,7 +2169,7 @@ namespace Duality
                             {
                                 movementY = -1;
 
-                                sprite.PlayAnimation(animArray[(int)ColourSelf, 5, /*Empty*/ 0]);
+                                sprite.PlayAnimation(animArray[(int)ColourSelf, 5, _Empty]);
                                 currentAnimation = PlayerAction.WallUp;
 
                                 if (isWallrunOv == false)
@@ -2181,7 +2181,7 @@ namespace Duality
                             {
                                 movementY = 0;
 
-                                sprite.PlayAnimation(animArray[(int)ColourSelf, 4, /*Empty*/ 0]);
+                                sprite.PlayAnimation(animArray[(int)ColourSelf, 4, _Empty]);
                                 currentAnimation = PlayerAction.WallCling;
 
                                 isWallrunOv = false;
@@ -2222,7 +2222,7 @@ namespace Duality
                         {
                             movementY = 1;
 
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, 19, /*Empty*/ 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, 19, _Empty]);
                             currentAnimation = PlayerAction.WallDown;
 
                             isWallrunOv = false;
@@ -2233,7 +2233,7 @@ namespace Duality
                             {
                                 movementY = -1;
 
-                                sprite.PlayAnimation(animArray[(int)ColourSelf, 5, /*Empty*/ 0]);
+                                sprite.PlayAnimation(animArray[(int)ColourSelf, 5, _Empty]);
                                 currentAnimation = PlayerAction.WallUp;
 
                                 if (isWallrunOv == false)
@@ -2245,7 +2245,7 @@ namespace Duality
                             {
                                 movementY = 0;
 
-                                sprite.PlayAnimation(animArray[(int)ColourSelf, 4, /*Empty*/ 0]);
+                                sprite.PlayAnimation(animArray[(int)ColourSelf, 4, _Empty]);
                                 currentAnimation = PlayerAction.WallCling;
 
                                 isWallrunOv = false;
@@ -2486,7 +2486,7 @@ namespace Duality
                     }
                     jumpTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-                    sprite.PlayAnimation(animArray[(int)ColourSelf, 2, /*Empty*/ 0]);
+                    sprite.PlayAnimation(animArray[(int)ColourSelf, 2, _Empty]);
                     currentAnimation = PlayerAction.Jump;
 
 
@@ -2719,7 +2719,7 @@ namespace Duality
                                         }
 
                                         // Repeat for at least another until block is properly put back
-                                        isEmpty = 0;
+                                        isEmpty = _Empty;
 
                                         grabID = -1;
 
@@ -2748,7 +2748,7 @@ namespace Duality
                                             }
 
                                             // Repeat for at least another until block is properly put back
-                                            isEmpty = 0;
+                                            isEmpty = _Empty;
 
                                             grabID = -1;
 

@@ -407,7 +407,7 @@ namespace Duality
 			LoadContent2();
 
 			//Empty Color
-			isEmpty = 0;
+			isEmpty = _Empty;
 			lastAnim = animArray[1, 0, 0];
 			currentAnimation = PlayerAction.Null;
 
@@ -659,7 +659,7 @@ namespace Duality
 			Velocity = Vector2.Zero;
 			isAlive = true;
 
-			isEmpty = 0;
+			isEmpty = _Empty;
 			sprite.PlayAnimation(animArray[1, 0, isEmpty]);
 		}
 
@@ -803,7 +803,7 @@ namespace Duality
 				{
 					isGrab = 2;
 				}
-				isEmpty = 1;
+				isEmpty = _Full;
 				if (isOnGround)
 				{
 					grabTimer = 180;
@@ -1019,7 +1019,7 @@ namespace Duality
 							if (movement != 0 && level.GetCollisionWithoutID(grabID, rightTile, yTile - 1) == TileCollision.Passable)
 							{
 								isGrab = 5;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								grabTimer = 180;
 								for (int i = 0; i < 200 ; i++)
 								{
@@ -1046,7 +1046,7 @@ namespace Duality
 							else if (level.GetCollisionWithoutID(grabID, rightTile, yTile) == TileCollision.Passable)
 							{
 								isGrab = 6;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								grabTimer = 180;
 								for (int i = 0; i < 200; i++)
 								{
@@ -1082,7 +1082,7 @@ namespace Duality
 							if (movement != 0 && level.GetCollisionWithoutID(grabID, leftTile, yTile - 1) == TileCollision.Passable)
 							{
 								isGrab = 5;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								grabTimer = 180;
 								for (int i = 0; i < 200; i++)
 								{
@@ -1110,7 +1110,7 @@ namespace Duality
 							{
 								isGrab = 6;
 								grabTimer = 180;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								for (int i = 0; i < 200; i++)
 								{
 									if (level._Gems[i].isUsed == true)
@@ -1148,7 +1148,7 @@ namespace Duality
 							if (movement != 0 && level.GetCollisionWithoutID(grabID, rightTile, yTile - 1) == TileCollision.Passable)
 							{
 								isGrab = 5;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								grabTimer = 180;
 								for (int i = 0; i < 200; i++)
 								{
@@ -1176,7 +1176,7 @@ namespace Duality
 							{
 								isGrab = 6;
 								grabTimer = 180;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								for (int i = 0; i < 200; i++)
 								{
 									if (level._Gems[i].isUsed == true)
@@ -1211,7 +1211,7 @@ namespace Duality
 							if (movement != 0 && level.GetCollisionWithoutID(grabID, leftTile, yTile - 1) == TileCollision.Passable)
 							{
 								isGrab = 5;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								grabTimer = 180;
 								for (int i = 0; i < 200; i++)
 								{
@@ -1239,7 +1239,7 @@ namespace Duality
 							{
 								isGrab = 6;
 								grabTimer = 180;
-								isEmpty = 0;
+								isEmpty = _Empty;
 								for (int i = 0; i < 200; i++)
 								{
 									if (level._Gems[i].isUsed == true)
@@ -1652,7 +1652,7 @@ namespace Duality
 			isClimb = false;
 			if (isTouchWall == true)
 			{
-				if (isOnWall == 200 && this.flip == SpriteEffects.FlipHorizontally) //FastWalk Checking
+				if (isOnWall == MaxWallJumpTime && this.flip == SpriteEffects.FlipHorizontally) //FastWalk Checking
 				{
 					if (level.GetColourType(GridPosX - 1, GridPosY) != ColourType.Null)
 					{
@@ -1713,7 +1713,7 @@ namespace Duality
 						}
 					}
 				}
-				else if (isOnWall == -200 && this.flip == SpriteEffects.None) //FastWalk Checking
+				else if (isOnWall == -MaxWallJumpTime && this.flip == SpriteEffects.None) //FastWalk Checking
 				{
 					if (level.GetColourType(GridPosX + 1, GridPosY) != ColourType.Null)
 					{
@@ -2101,12 +2101,12 @@ namespace Duality
 										//Claim collision in certain direction for continued wall climbing
 										if (depth.X > 0)
 										{
-											isOnWall = 200;
+											isOnWall = MaxWallJumpTime;
 											isTouchWall = true;
 										}
 										else if (depth.X < 0)
 										{
-											isOnWall = -200;
+											isOnWall = -MaxWallJumpTime;
 											isTouchWall = true;
 										}
 
@@ -2209,7 +2209,7 @@ namespace Duality
 												}
 											}
 										}
-										isEmpty = 0;
+										isEmpty = _Empty;
 										grabID = -1;
 										return;
 									}
@@ -2233,7 +2233,7 @@ namespace Duality
 													}
 												}
 											}
-											isEmpty = 0;
+											isEmpty = _Empty;
 											grabID = -1;
 											return;
 										}

@@ -49,9 +49,8 @@ namespace Duality
                 {
                     return texture_Red;
                 }
-                // Comparing with the literal 0 matches whatever ColourType member has the value 0,
-                // and a constructor type of 0 or 3 lands here.
-                if (BlockType == 0)
+                // A constructor type of 0 or 3 lands here.
+                if (BlockType == ColourType.Neutral)
                 {
                     return texture_Neutral;
                 }

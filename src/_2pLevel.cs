@@ -491,15 +491,15 @@ namespace Duality
             scorefont = Content.Load<SpriteFont>("1p/Fonts/Titlefont");
             centerfont = Content.Load<SpriteFont>("1p/Fonts/LARGEFont");
             minimapBits = new Texture2D[9];
-            minimapBits[0] = Content.Load<Texture2D>("2p/Overlays/Minimap/red");
-            minimapBits[1] = Content.Load<Texture2D>("2p/Overlays/Minimap/blue");
-            minimapBits[2] = Content.Load<Texture2D>("2p/Overlays/Minimap/yellow");
-            minimapBits[3] = Content.Load<Texture2D>("2p/Overlays/Minimap/grey");
-            minimapBits[4] = Content.Load<Texture2D>("2p/Overlays/Minimap/red_");
-            minimapBits[5] = Content.Load<Texture2D>("2p/Overlays/Minimap/blue_");
-            minimapBits[6] = Content.Load<Texture2D>("2p/Overlays/Minimap/black");
-            minimapBits[8] = Content.Load<Texture2D>("2p/Overlays/Minimap/blacker");
-            minimapBits[7] = Content.Load<Texture2D>("2p/Overlays/Minimap/purple");
+            minimapBits[mmRed] = Content.Load<Texture2D>("2p/Overlays/Minimap/red");
+            minimapBits[mmBlue] = Content.Load<Texture2D>("2p/Overlays/Minimap/blue");
+            minimapBits[mmYellow] = Content.Load<Texture2D>("2p/Overlays/Minimap/yellow");
+            minimapBits[mmGrey] = Content.Load<Texture2D>("2p/Overlays/Minimap/grey");
+            minimapBits[mmRed_] = Content.Load<Texture2D>("2p/Overlays/Minimap/red_");
+            minimapBits[mmBlue_] = Content.Load<Texture2D>("2p/Overlays/Minimap/blue_");
+            minimapBits[mmBlack] = Content.Load<Texture2D>("2p/Overlays/Minimap/black");
+            minimapBits[mmBlacker] = Content.Load<Texture2D>("2p/Overlays/Minimap/blacker");
+            minimapBits[mmPurple] = Content.Load<Texture2D>("2p/Overlays/Minimap/purple");
 
             mainref.Draw();
 
@@ -2431,7 +2431,7 @@ namespace Duality
                     gridY = this.Player.GridPosY - mmBorderY / 2 + 1 + y;
                     pos.X = mmTranslate.X + x * 4;
                     pos.Y = mmTranslate.Y + y * 4;
-                    spriteBatch.Draw(minimapBits[3], pos, sc);
+                    spriteBatch.Draw(minimapBits[mmGrey], pos, sc);
                 }
             }
             for (int y = -1; y <= mmBorderY; y++)
@@ -2446,31 +2446,31 @@ namespace Duality
                     {
                         if (gridX == this.Player.GridPosX && gridY == this.Player.GridPosY - 1)
                         {
-                            spriteBatch.Draw(minimapBits[7], pos + new Vector2(0, -2), sc);
+                            spriteBatch.Draw(minimapBits[mmPurple], pos + new Vector2(0, -2), sc);
                         }
                         else if (Tiles[gridX,gridY].BlockType == ColourType.Red && Tiles[gridX, gridY].Collision == TileCollision.Impassable)
                         {
-                            spriteBatch.Draw(minimapBits[0], pos, sc);
+                            spriteBatch.Draw(minimapBits[mmRed], pos, sc);
                         }
                         else if (Tiles[gridX, gridY].BlockType == ColourType.Blue && Tiles[gridX, gridY].Collision == TileCollision.Impassable)
                         {
-                            spriteBatch.Draw(minimapBits[1], pos, sc);
+                            spriteBatch.Draw(minimapBits[mmBlue], pos, sc);
                         }
                         else if (Tiles[gridX, gridY].BlockType == ColourType.Red && Tiles[gridX, gridY].Collision == TileCollision.Object)
                         {
-                            spriteBatch.Draw(minimapBits[4], pos, sc);
+                            spriteBatch.Draw(minimapBits[mmRed_], pos, sc);
                         }
                         else if (Tiles[gridX, gridY].BlockType == ColourType.Blue && Tiles[gridX, gridY].Collision == TileCollision.Object)
                         {
-                            spriteBatch.Draw(minimapBits[5], pos, sc);
+                            spriteBatch.Draw(minimapBits[mmBlue_], pos, sc);
                         }
                         else if (Tiles[gridX, gridY].BlockType == ColourType.Neutral && Tiles[gridX, gridY].Collision == TileCollision.DeathSpike)
                         {
-                            spriteBatch.Draw(minimapBits[8], pos, sc);
+                            spriteBatch.Draw(minimapBits[mmBlacker], pos, sc);
                         }
                         else if (Tiles[gridX, gridY].BlockType == ColourType.Neutral)
                         {
-                            spriteBatch.Draw(minimapBits[6], pos, sc);
+                            spriteBatch.Draw(minimapBits[mmBlack], pos, sc);
                         }
                     }
                 }
