@@ -1218,7 +1218,7 @@ namespace Duality
                 // For grabbing
                 pastGrab = isGrab;
 
-                // Grabbing (Converted from Keyboard4 to Keyboard)
+                // Grabbing
                 Rectangle bounds = BoundingRectangle;
                 if ((controllerState.IsButtonDown(AttackButton) || keyboardState.IsKeyDown(Keys.L) || keyboardState.IsKeyDown(Keys.Z)) && !isGhost)
                 {
