@@ -770,17 +770,17 @@ namespace Duality
                 {
                     if (currentAnimation == PlayerAction.Attack && attackPart > 0)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 11, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 11, _Empty]);
                         currentAnimation = PlayerAction.Attack;
                     }
                     else if (currentAnimation == PlayerAction.AttackCharge)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 12, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 12, _Empty]);
                         currentAnimation = PlayerAction.AttackCharge;
                     }
                     else if (currentAnimation == PlayerAction.AttackChargeHit)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 13, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 13, _Empty]);
                         currentAnimation = PlayerAction.AttackChargeHit;
                     }
                     else if (grabTimer > 0)
@@ -897,17 +897,17 @@ namespace Duality
                 {
                     if (currentAnimation == PlayerAction.Attack && attackPart > 0)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 11, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 11, _Empty]);
                         currentAnimation = PlayerAction.Attack;
                     }
                     else if (currentAnimation == PlayerAction.AttackCharge)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 12, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 12, _Empty]);
                         currentAnimation = PlayerAction.AttackCharge;
                     }
                     else if (currentAnimation == PlayerAction.AttackChargeHit)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 13, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, 13, _Empty]);
                         currentAnimation = PlayerAction.AttackChargeHit;
                     }
                     else if (grabTimer > 0)
@@ -1945,7 +1945,7 @@ namespace Duality
                     // New punch
                     if (attackTiming == 0)
                     {
-                        sprite.PlayAnimation(animArray[(int)ColourSelf, 11, 0]);
+                        sprite.PlayAnimation(animArray[(int)ColourSelf, 11, _Empty]);
                     }
                 }
                 // Charge attack
@@ -1960,7 +1960,7 @@ namespace Duality
                     // New charge
                     if (attackTiming == 0)
                     {
-                        sprite.PlayAnimation(animArray[(int)ColourSelf, 12, 0]);
+                        sprite.PlayAnimation(animArray[(int)ColourSelf, 12, _Empty]);
                         overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 2]);
                         currentOverlay = PlayerOverlay.Charge1;
                     }
@@ -1977,7 +1977,7 @@ namespace Duality
                     // New charge
                     if (attackTiming == 0)
                     {
-                        sprite.PlayAnimation(animArray[(int)ColourSelf, 13, 0]);
+                        sprite.PlayAnimation(animArray[(int)ColourSelf, 13, _Empty]);
                         overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 4]);
                         currentOverlay = PlayerOverlay.Charge3;
                     }
@@ -2781,7 +2781,7 @@ namespace Duality
             }
 
             isAlive = false;
-            sprite.PlayAnimation(animArray[(int)ColourSelf, 3, 0]);
+            sprite.PlayAnimation(animArray[(int)ColourSelf, 3, _Empty]);
         }
 
         public virtual bool onHitBy(Enemy hitby)
@@ -2795,7 +2795,7 @@ namespace Duality
                 // Set heavy hit animation
                 currentAnimation = PlayerAction.Die;
                 ghostSoundLoop.Play();
-                sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+                sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
 
                 if (currentHP < 100)
                 {
@@ -2813,7 +2813,7 @@ namespace Duality
 
         public void OnReachedExit()
         {
-            sprite.PlayAnimation(animArray[(int)ColourSelf, 11, 0]);
+            sprite.PlayAnimation(animArray[(int)ColourSelf, 11, _Empty]);
         }
 
         public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch)

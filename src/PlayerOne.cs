@@ -596,17 +596,17 @@ namespace Duality
                 {
                     if (((currentAnimation == PlayerAction.Attack)) && attackPart > 0)
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
                         currentAnimation = PlayerAction.Attack;
                     }
                     else if (((currentAnimation == PlayerAction.AttackCharge)))
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, _Empty]);
                         currentAnimation = PlayerAction.AttackCharge;
                     }
                     else if (((currentAnimation == PlayerAction.AttackChargeHit)))
                     {
-                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, 0]);
+                        sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, _Empty]);
                         currentAnimation = PlayerAction.AttackChargeHit;
                     }
                     else if (grabTimer > 0)
@@ -650,7 +650,7 @@ namespace Duality
                 }
                 else
                 {
-                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+                    sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
                 }
             }
 
@@ -1276,7 +1276,7 @@ namespace Duality
 
                 if (attackTiming == 0)
                 {
-                    sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+                    sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
                 }
             }
             else if (attackCharge == true && attackPart == 0)
@@ -1288,7 +1288,7 @@ namespace Duality
                 currentAnimation = PlayerAction.AttackCharge;
                 if (attackTiming == 0)
                 {
-                    sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, 0]);
+                    sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackCharge, _Empty]);
                     overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 2]);
                     currentOverlay = PlayerOverlay.Charge1;
                 }
@@ -1304,7 +1304,7 @@ namespace Duality
                 {
                     if (attackTiming == 0)
                     {
-                        sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, 0]);
+                        sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.AttackChargeHit, _Empty]);
                         overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 4]);
                         currentOverlay = PlayerOverlay.Charge3;
                     }
@@ -1459,14 +1459,14 @@ namespace Duality
                         if (toggleDown)
                         {
                             movementY = 1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallCling;
                             isWallrunOv = false;
                         }
                         else if (toggleUp)
                         {
                             movementY = -1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, _Empty]);
                             currentAnimation = PlayerAction.WallUp;
                             if (!isWallrunOv)
                             {
@@ -1477,7 +1477,7 @@ namespace Duality
                         else
                         {
                             movementY = 0;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallCling;
                             isWallrunOv = false;
                         }
@@ -1521,14 +1521,14 @@ namespace Duality
                         if (toggleDown)
                         {
                             movementY = 1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallCling;
                             isWallrunOv = false;
                         }
                         else if (toggleUp)
                         {
                             movementY = -1;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallUp, _Empty]);
                             currentAnimation = PlayerAction.WallUp;
                             if (!isWallrunOv)
                             {
@@ -1539,7 +1539,7 @@ namespace Duality
                         else
                         {
                             movementY = 0;
-                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, 0]);
+                            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.WallCling, _Empty]);
                             currentAnimation = PlayerAction.WallCling;
                             isWallrunOv = false;
                         }
@@ -1724,7 +1724,7 @@ namespace Duality
                     jumpTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                     {
-                        sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, 0]);
+                        sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Jump, _Empty]);
 
                         currentAnimation = PlayerAction.Jump;
                     }
@@ -1972,7 +1972,7 @@ namespace Duality
             else
                 fallSound.Play();
 
-            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Die, 0]);
+            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Die, _Empty]);
         }
 
         /// <summary>
@@ -1980,7 +1980,7 @@ namespace Duality
         /// </summary>
         public void OnReachedExit()
         {
-            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, 0]);
+            sprite.PlayAnimation(animArray[(int)ColourSelf, (int)PlayerAction.Attack, _Empty]);
         }
 
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)

@@ -721,17 +721,17 @@ namespace Duality
 				{
 					if (currentAnimation == PlayerAction.Attack && attackPart > 0)
 					{
-						sprite.ReplaceAnimation(animArray[(int)ColourSelf, 11, 0]);
+						sprite.ReplaceAnimation(animArray[(int)ColourSelf, 11, _Empty]);
 						currentAnimation = PlayerAction.Attack;
 					}
 					else if (currentAnimation == PlayerAction.AttackCharge)
 					{
-						sprite.ReplaceAnimation(animArray[(int)ColourSelf, 12, 0]);
+						sprite.ReplaceAnimation(animArray[(int)ColourSelf, 12, _Empty]);
 						currentAnimation = PlayerAction.AttackCharge;
 					}
 					else if (currentAnimation == PlayerAction.AttackChargeHit)
 					{
-						sprite.ReplaceAnimation(animArray[(int)ColourSelf, 13, 0]);
+						sprite.ReplaceAnimation(animArray[(int)ColourSelf, 13, _Empty]);
 						currentAnimation = PlayerAction.AttackChargeHit;
 					}
 					else if (grabTimer > 0)
@@ -779,7 +779,7 @@ namespace Duality
 				}
 				else
 				{
-					sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+					sprite.ReplaceAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
 				}
 			}
 
@@ -1489,7 +1489,7 @@ namespace Duality
 					currentAnimation = PlayerAction.Attack;
 					if (attackTiming == 0)
 					{
-						sprite.PlayAnimation(animArray[(int)ColourSelf, 11, 0]);
+						sprite.PlayAnimation(animArray[(int)ColourSelf, 11, _Empty]);
 					}
 				}
 				else if (attackCharge == true && attackPart == 0)
@@ -1499,7 +1499,7 @@ namespace Duality
 					currentAnimation = PlayerAction.AttackCharge;
 					if (attackTiming == 0)
 					{
-						sprite.PlayAnimation(animArray[(int)ColourSelf, 12, 0]);
+						sprite.PlayAnimation(animArray[(int)ColourSelf, 12, _Empty]);
 						overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 2]);
 						currentOverlay = PlayerOverlay.Charge1;
 					}
@@ -1511,7 +1511,7 @@ namespace Duality
 					currentAnimation = PlayerAction.AttackChargeHit;
 					if (attackTiming == 0)
 					{
-						sprite.PlayAnimation(animArray[(int)ColourSelf, 13, 0]);
+						sprite.PlayAnimation(animArray[(int)ColourSelf, 13, _Empty]);
 						overlayFront01.PlayAnimation(overlayArray[(int)ColourSelf, 4]);
 						currentOverlay = PlayerOverlay.Charge3;
 					}
@@ -1667,7 +1667,7 @@ namespace Duality
 						if (toggleDown == true)
 						{
 							movementY = 1;
-							sprite.PlayAnimation(animArray[(int)ColourSelf, 19, 0]);
+							sprite.PlayAnimation(animArray[(int)ColourSelf, 19, _Empty]);
 							currentAnimation = PlayerAction.WallDown;
 
 							isWallrunOv = false;
@@ -1675,7 +1675,7 @@ namespace Duality
 						else if (toggleUp == true)
 						{
 							movementY = -1;
-							sprite.PlayAnimation(animArray[(int)ColourSelf, 5, 0]);
+							sprite.PlayAnimation(animArray[(int)ColourSelf, 5, _Empty]);
 							currentAnimation = PlayerAction.WallUp;
 
 							if (isWallrunOv == false)
@@ -1686,7 +1686,7 @@ namespace Duality
 						else
 						{
 							movementY = 0;
-							sprite.PlayAnimation(animArray[(int)ColourSelf, 4, 0]);
+							sprite.PlayAnimation(animArray[(int)ColourSelf, 4, _Empty]);
 							currentAnimation = PlayerAction.WallCling;
 							isWallrunOv = false;
 						}
@@ -1728,7 +1728,7 @@ namespace Duality
 						if (toggleDown == true)
 						{
 							movementY = 1;
-							sprite.PlayAnimation(animArray[(int)ColourSelf, 19, 0]);
+							sprite.PlayAnimation(animArray[(int)ColourSelf, 19, _Empty]);
 							currentAnimation = PlayerAction.WallDown;
 
 							isWallrunOv = false;
@@ -1736,7 +1736,7 @@ namespace Duality
 						else if (toggleUp == true)
 						{
 							movementY = -1;
-							sprite.PlayAnimation(animArray[(int)ColourSelf, 5, 0]);
+							sprite.PlayAnimation(animArray[(int)ColourSelf, 5, _Empty]);
 							currentAnimation = PlayerAction.WallUp;
 
 							if (isWallrunOv == false)
@@ -1747,7 +1747,7 @@ namespace Duality
 						else
 						{
 							movementY = 0;
-							sprite.PlayAnimation(animArray[(int)ColourSelf, 4, 0]);
+							sprite.PlayAnimation(animArray[(int)ColourSelf, 4, _Empty]);
 							currentAnimation = PlayerAction.WallCling;
 							isWallrunOv = false;
 						}
@@ -1980,7 +1980,7 @@ namespace Duality
 						}
 					}
 					jumpTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-					sprite.PlayAnimation(animArray[(int)ColourSelf, 2, 0]);
+					sprite.PlayAnimation(animArray[(int)ColourSelf, 2, _Empty]);
 					currentAnimation = PlayerAction.Jump;
 				}
 					
@@ -2271,7 +2271,7 @@ namespace Duality
 			{
 				isAlive = false;
 				currentAnimation = PlayerAction.Die;
-				sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+				sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
 				return true;
 			}
 			if (isAlive)
@@ -2282,7 +2282,7 @@ namespace Duality
 					isHelplessTimer = 3000;
 					ghostSoundLoop.Play();
 					currentAnimation = PlayerAction.Die;
-					sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, 0]);
+					sprite.PlayAnimation(animArray[(int)ColourSelf, (int)currentAnimation, _Empty]);
 				}
 			}
 
@@ -2300,7 +2300,7 @@ namespace Duality
 
 		public void OnReachedExit()
 		{
-			sprite.PlayAnimation(animArray[(int)ColourSelf, 11, 0]);
+			sprite.PlayAnimation(animArray[(int)ColourSelf, 11, _Empty]);
 		}
 
 		/// <summary>
